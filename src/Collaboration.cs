@@ -1,0 +1,82 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using UnityEngine;
+
+public class Collaboration : MonoBehaviour
+{
+	public string Address;
+
+	private TcpClient Client;
+
+	private System.Threading.Thread MonitorThread;
+
+	private void Start()
+	{
+		// Networking runs on a separate thread, so only thread-safe calls such as Debug.Log may be
+		// made from it.
+		MonitorThread = new System.Threading.Thread(ClientThread);
+		MonitorThread.Start();
+	}
+
+	private void OnDestroy()
+	{
+		if (MonitorThread != null)
+		{
+			MonitorThread.Abort();
+		}
+	}
+
+	/// <summary>
+	/// Reconnects forever; a closed connection reconnects at once, only a failed connect waits 10
+	/// seconds.
+	/// </summary>
+	private void ClientThread()
+	{
+		while (true)
+		{
+			try
+			{
+				Client = new TcpClient();
+				Client.Connect(IPAddress.Parse(Address), 5225);
+				try
+				{
+					Stream stream = Client.GetStream();
+					TextReader textReader = new StreamReader(stream);
+					TextWriter textWriter = new StreamWriter(stream);
+					while (true)
+					{
+						string line = textReader.ReadLine();
+						if (line == null)
+						{
+							break;
+						}
+						// Messages are pipe-separated lines with a tag first; an HDSK line with
+						// fewer than three parts throws and drops the connection.
+						string[] parts = line.Split('|');
+						if (parts[0] == "HDSK")
+						{
+							Debug.Log("Logged Into " + parts[1] + " version " + parts[2]);
+							textWriter.Flush();
+						}
+						if (parts[0] == "USER")
+						{
+							Debug.Log("Got New User List");
+							Debug.Log(line);
+						}
+					}
+				}
+				catch (Exception ex)
+				{
+					Debug.Log(ex.Message + " " + ex.StackTrace);
+				}
+			}
+			catch (Exception ex2)
+			{
+				Debug.Log("Failed. Delaying and trying again. - " + ex2.Message);
+				System.Threading.Thread.Sleep(10000);
+			}
+		}
+	}
+}
