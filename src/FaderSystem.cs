@@ -651,7 +651,7 @@ public class FaderSystem : MonoBehaviour
 
 
 [System.Serializable]
-public class ShaderSwapOld
+public class ShaderSwap
 {
     public string OriginalShaderName;
     public Shader TargetShader;

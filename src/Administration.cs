@@ -1,0 +1,8 @@
+public class Administration
+{
+    public static bool EditLogin;
+
+    public static void Login()
+    {
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class AssetPlacementUI : MonoBehaviour
+{
+    public int ARDIID;
+    public GameObject ToRelocate;
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class CollabConnection : MonoBehaviour
+{
+    public static CollabConnection Instance;
+    public bool IsBroadcasting;
+
+    public void BroadcastToGroup(string Message)
+    {
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class ColorPicker : MonoBehaviour
+{
+    public Color CurrentColor = Color.white;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class ConnectionEditor : MonoBehaviour
+{
+    public void StartConnecting(GameObject G)
+    {
+    }
+}

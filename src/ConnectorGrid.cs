@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ConnectorGrid : MonoBehaviour
+{
+    public GameObject SelectedObject;
+    public GameObject Panel;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class DisplayModeBase : MonoBehaviour
+{
+    public bool BarchartMode;
+    public bool Voxelise;
+}

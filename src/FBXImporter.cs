@@ -1,0 +1,7 @@
+public class FBXImporter
+{
+    public static bool IsBinary(string Path)
+    {
+        return false;
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class FollowPosition : MonoBehaviour
+{
+    public Vector3 Offset;
+    public Vector3 ROffset;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public interface IControlMethod
+{
+    void DisableController();
+    void EnableController();
+    GameObject GetObject();
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IVirtualProperty
+{
+    VProp[] GetVProperty(GameObject G, int ARDIID);
+}

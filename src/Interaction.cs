@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Interaction : MonoBehaviour
+{
+    public string Name;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class InteractionSystem
+{
+    public static SharedProperty GetProp(string Path)
+    {
+        return null;
+    }
+}

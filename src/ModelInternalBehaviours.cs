@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class ModelInternalBehaviours
+{
+    public void Apply(GameObject G)
+    {
+    }
+}

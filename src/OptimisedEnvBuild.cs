@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class OptimisedEnvBuild : MonoBehaviour
+{
+    public static bool InvertY;
+}

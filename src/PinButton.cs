@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class PinButton : MonoBehaviour
+{
+    public SharedVariable Var;
+
+    public void Click()
+    {
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class RelationshipDetails : MonoBehaviour
+{
+    public GameObject Target;
+
+    public void LoadDetail()
+    {
+    }
+
+    public void Close(bool Immediate)
+    {
+    }
+}

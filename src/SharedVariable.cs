@@ -1,0 +1,7 @@
+public class SharedVariable : SharedProperty
+{
+    public string AsString()
+    {
+        return Value;
+    }
+}

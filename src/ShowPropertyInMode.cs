@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ShowPropertyInMode : MonoBehaviour
+{
+    public GameObject Obj;
+    public SharedVariable Property;
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class URLButton : MonoBehaviour
+{
+    public string URL;
+    public GameObject Origin;
+
+    public void Click()
+    {
+    }
+}

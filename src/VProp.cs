@@ -1,0 +1,5 @@
+public class VProp
+{
+    public string Name;
+    public string Value;
+}
