@@ -124,12 +124,12 @@ public class FBXCreator
     /// <summary>"Model::Cube" (ASCII) or "Cube\0\x01Model" (binary) give "Cube".</summary>
     static string ObjectName(string s)
     {
-        int binary = s.IndexOf("\0\x01");
+        int binary = s.IndexOf("\0\x01", System.StringComparison.Ordinal);
         if (binary >= 0)
         {
             return s.Substring(0, binary);
         }
-        int ascii = s.IndexOf("::");
+        int ascii = s.IndexOf("::", System.StringComparison.Ordinal);
         return ascii >= 0 ? s.Substring(ascii + 2) : s;
     }
 
