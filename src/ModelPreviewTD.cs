@@ -228,6 +228,7 @@ public class ModelPreviewTD : MonoBehaviour {
 		foreach(Renderer mr3 in rens)
 			mr3.material.SetColor("_Paint",new Color(0,1,0,1));
 
+		mb = scriptperspective.GetAssetBounds(G);
 		G.transform.position = G.transform.position - mb.center;
 
 	}

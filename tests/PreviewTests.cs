@@ -82,11 +82,10 @@ public class PreviewTests : PlayerTest, IDisposable
         Assert.DoesNotContain("tex.png", GUI.Shown);
         Player.Execute("gui wedge.obj");
 
-        // Wedge 4 x 2 x 1: scale 2.5. Its unscaled centre is subtracted after scaling, as
-        // ModelPreviewTD does.
+        // Wedge 4 x 2 x 1: scale 2.5, centred on the origin.
         GameObject g = Model(p);
         Assert.Equal(10f, Largest(scriptperspective.GetAssetBounds(g)), 4);
-        Assert.Equal(new Vector3(-2, -1, -0.5f), g.transform.position);
+        Assert.Equal(Vector3.zero, scriptperspective.GetAssetBounds(g).center);
 
         // Only the animated model shows the slider; each load replaces the last model.
         foreach (string f in new[] { "arm.fbx", "plate64.fbx" })
