@@ -17,6 +17,7 @@ public static partial class Scenes
         v.Fader.DefaultAlpha = 0.1f;
         v.Core.AddComponent<EnvironmentConstraints>();
         v.Core.AddComponent<RelationshipDetails>();
+        v.Core.AddComponent<SitePosition>();
         v.Core.AddComponent<CollabConnection>();
         v.Core.AddComponent<Collaboration>().Address = CollabAddress;
     }

@@ -20,8 +20,10 @@ public static partial class Scenes
         string[] tabs = { "Values", "Actions", "Relationships", "Dashboard", "Close" };
         for (int i = 0; i < tabs.Length; i++)
         {
+            // Both captured in one closure, so a copy of the panel binds its tabs to itself.
             string tab = tabs[i];
-            Btn(tab + "Tab", panel.transform, tab, () => mode.ChangeUIMode(tab), i * 44, 100);
+            NewUIMode page = mode;
+            Btn(tab + "Tab", panel.transform, tab, () => page.ChangeUIMode(tab), i * 44, 100);
         }
         panel.SetActive(false);
         v.PanelTemplate = mode;

@@ -15,6 +15,7 @@ public static partial class Scenes
         Var(pump, "Pump 1 - Speed", "1450");
         Var(pump, "Pump 1 - Running", "1");
         Var(pump, "Pump 1 - Vibration", "0.2");
+        Var(pump, "Pump 1 - Pressure", "3.1");
         SharedProperty trip = pump.AddComponent<SharedProperty>();
         trip.Name = "Trip";
         trip.Value = "0";
@@ -33,6 +34,9 @@ public static partial class Scenes
 
         GameObject pump2 = Asset(v, "Pump 2", 104, new Vector3(16, 1, 0), steel, "Pump", "Water");
         Var(pump2, "Pump 2 - Flow", "0");
+        Var(pump2, "Pump 2 - Running", "0");
+        Var(pump2, "Pump 2 - Vibration", "0");
+        Var(pump2, "Pump 2 - Speed", "0");
         GameObject tank = Asset(v, "Tank 1", 102, new Vector3(-10, 3, 0), steel, "Tank", "Water");
         tank.transform.localScale = new Vector3(6, 6, 6);
         tank.GetComponent<OriginalScaling>().OriginalScale = tank.transform.localScale;
@@ -41,6 +45,8 @@ public static partial class Scenes
         Var(valve, "Valve 1 - Position", "Open");
         GameObject board = Asset(v, "Switchboard", 105, new Vector3(10, 1, 12), steel, "Electrical");
         GameObject meter = Asset(v, "Flow Meter", 106, new Vector3(10, 2.5f, -2), steel, "Instrument");
+        // Not on the asset server (no ID), with no values of its own.
+        Asset(v, "Site Office", 0, new Vector3(-40, 1.5f, 30), concrete, "Building");
 
         Link(pump, "Pipe", tank);
         Link(tank, "Pipe", valve);

@@ -1,6 +1,12 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
+/// <summary>
+/// The site's asset server, reached over HTTP at WebURL ("host:port"). The property list is loaded
+/// once at start; names the list does not hold resolve to null.
+/// </summary>
 public class ARDIServer : MonoBehaviour
 {
     public class Prop
@@ -13,17 +19,56 @@ public class ARDIServer : MonoBehaviour
     public string WebURL = string.Empty;
     public bool IsEditor;
 
-    public string Sign(string URL)
+    Dictionary<string, Prop> Properties = new Dictionary<string, Prop>();
+
+    IEnumerator Start()
     {
-        return URL;
+        WWW Request = new WWW("http://" + WebURL + "/api/properties");
+        yield return Request;
+        if (Request.error != null)
+        {
+            Debug.LogWarning("Property list not loaded: " + Request.error);
+            yield break;
+        }
+        // One "ID|Name|Type" a line.
+        foreach (string Line in Request.text.Split('\n'))
+        {
+            string[] Fields = Line.Trim().Split('|');
+            if (Fields.Length == 3)
+            {
+                Properties[Fields[1]] = new Prop { ID = int.Parse(Fields[0]), Name = Fields[1], Type = Fields[2] };
+            }
+        }
+        Debug.Log("Loaded " + Properties.Count + " properties");
     }
 
+    /// <summary>Adds the session's key to a URL.</summary>
+    public string Sign(string URL)
+    {
+        return URL + (URL.Contains("?") ? "&" : "?") + "key=" + InterScene.Get().AuthKey;
+    }
+
+    /// <summary>Calls http://WebURL/api/Call, signed, and hands the reply to Callback in a later frame.</summary>
     public void CallAPI(string Call, Action<string> Callback)
     {
+        StartCoroutine(Request("http://" + Sign(WebURL + "/api/" + Call), Callback));
+    }
+
+    IEnumerator Request(string URL, Action<string> Callback)
+    {
+        WWW Request = new WWW(URL);
+        yield return Request;
+        if (Request.error != null)
+        {
+            Debug.LogWarning("Server call failed: " + Request.error);
+        }
+        Callback(Request.text);
     }
 
     public Prop GetPropertyFromName(string Name)
     {
-        return null;
+        Prop P;
+        Properties.TryGetValue(Name, out P);
+        return P;
     }
 }

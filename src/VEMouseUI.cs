@@ -37,13 +37,14 @@ public class VEMouseUI : MonoBehaviour
             return;
         }
         GameObject Hit = InteriorRaycast.Cast(Camera.main.ScreenPointToRay(Input.mousePosition));
-        // A part with a secondary Identity selects the asset it belongs to.
+        // A part with a secondary Identity selects the asset it belongs to. While walking
+        // relationships, the walk goes on from the clicked asset.
         for (Transform T = Hit != null ? Hit.transform : null; T != null; T = T.parent)
         {
             Identity ID = T.GetComponent<Identity>();
             if (ID != null && !ID.Secondary)
             {
-                Select(T.gameObject, "Values", false);
+                Select(T.gameObject, CurrentMode == SpecialModes.walker ? "Relationships" : "Values", false);
                 return;
             }
         }
@@ -82,6 +83,7 @@ public class VEMouseUI : MonoBehaviour
         }
         Panel = null;
         Selection = null;
+        CurrentMode = SpecialModes.none;
     }
 
     public void HideControls()
