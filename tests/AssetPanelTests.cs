@@ -15,12 +15,13 @@ public class AssetPanelTests : PlayerTest, IDisposable
 {
     static string Address;
     static readonly TextWriter Out = Console.Out;
+    static readonly string Setting = Scenes.AssetServer;
     StringWriter Log;
 
     void IDisposable.Dispose()
     {
         Console.SetOut(Out);
-        Scenes.AssetServer = "127.0.0.1:8086";
+        Scenes.AssetServer = Setting;
         Dispose();
     }
 
