@@ -28,12 +28,19 @@ public static partial class Scenes
         bar.DMB = modes;
         bar.Pointers = pointers;
         bar.Changes = changes;
+        // The icons start in the colours of the states above: alarms on, the rest off.
+        foreach (Image icon in new[] { bar.ToggleVoxel, bar.ToggleBarChart, bar.ToggleChanceNotice, bar.TogglePictureInPicture })
+        {
+            icon.color = Color.red;
+        }
+        bar.ToggleAlarms.color = Color.green;
         strip.SetActive(false);
 
         GameObject levelPanel = UI("LevelPanel", canvas, 400, 20, 200, 300);
         v.Levels = levelPanel.AddComponent<LevelUI>();
         GameObject list = UI("LevelList", levelPanel.transform, 0, 0, 200, 40);
         v.Levels.ScrollPanel = list;
+        v.Levels.Panel = list;
         LevelUIButton solo = Btn("SoloButton", list.transform, "Level", null, 0, 0).gameObject.AddComponent<LevelUIButton>();
         solo.UI = v.Levels;
         solo.GetComponent<Button>().onClick.AddListener(solo.SoloLevel);
@@ -44,6 +51,7 @@ public static partial class Scenes
         mute.gameObject.SetActive(false);
         v.Levels.SoloButton = solo.gameObject;
         v.Levels.MuteButton = mute.gameObject;
+        list.SetActive(false);
         Btn("LevelsButton", canvas, "Layers", v.Levels.Toggle, 400, 0);
 
         // The site's builder registers each level with the panel as it loads them.
@@ -52,5 +60,14 @@ public static partial class Scenes
         v.Levels.AddLevel(Block("Ground Floor", levels.transform, new Vector3(0, 0.1f, 30), new Vector3(20, 0.2f, 20), floor, AssetLayer), "Ground Floor");
         v.Levels.AddLevel(Block("Level 1", levels.transform, new Vector3(0, 4, 30), new Vector3(20, 0.2f, 20), floor, AssetLayer), "Level 1");
         v.Levels.AddLevel(Block("Roof", levels.transform, new Vector3(0, 8, 30), new Vector3(20, 0.2f, 20), floor, AssetLayer), "Roof");
+
+        // The tutorial: its steps wait for the actions that the toolbar and the asset panel report.
+        Scenario tutorial = Obj("Tutorial", canvas).AddComponent<Scenario>();
+        tutorial.Display = Label("TutorialText", canvas, string.Empty);
+        tutorial.Steps = new[]
+        {
+            new Scenario.Step { Instruction = "Click Visual Options to open the display toggles.", WaitFor = "VisualOptionsClicked" },
+            new Scenario.Step { Instruction = "Click an asset, then close its panel.", WaitFor = "ClosePressed" },
+        };
     }
 }

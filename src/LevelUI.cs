@@ -216,6 +216,7 @@ public class LevelUI : UITransition
                     
                     this.LevelDict[i].Timer = Time.time;
                     this.LevelDict[i].State = LevelDetail.StateName.movingin;
+                    ShaderHistory.Remove(this.LevelDict[i].Obj, this, true);
                     Text Txt = this.LevelDict[i].MuteButton.GetComponentInChildren<Text>();
                     Txt.text = "<";
                     Image Btn = this.LevelDict[i].MuteButton.GetComponentInChildren<Image>();
@@ -237,6 +238,7 @@ public class LevelUI : UITransition
                 if (LevelName != this.LevelDict[i].Name) {
                     this.LevelDict[i].Timer = Time.time;
                         this.LevelDict[i].State = LevelDetail.StateName.movingin;
+                        ShaderHistory.Remove(this.LevelDict[i].Obj, this, true);
                         Text Txt = this.LevelDict[i].MuteButton.GetComponentInChildren<Text>();
                         Txt.text = "<";
                         Image Btn = this.LevelDict[i].MuteButton.GetComponentInChildren<Image>();
@@ -255,6 +257,7 @@ public class LevelUI : UITransition
 
                 this.LevelDict[i].Timer = Time.time;
                 this.LevelDict[i].State = LevelDetail.StateName.movingin;
+                ShaderHistory.Remove(this.LevelDict[i].Obj, this, true);
                 Text Txt = this.LevelDict[i].MuteButton.GetComponentInChildren<Text>();
                 Txt.text = "<";
                 Image Btn = this.LevelDict[i].MuteButton.GetComponentInChildren<Image>();
