@@ -242,15 +242,14 @@ public class DisplayTests : PlayerTest
         Assert.Same(Scenes.StandardShader, r.material.shader);
 
         // The highest priority decides, a hide wins a tie; with no request left it is as before.
-        ShaderHistory.Hide(tank, first, false, 800);
-        ShaderHistory.Show(tank, second, false, 100);
-        Assert.False(r.enabled);
         ShaderHistory.Show(tank, second, false, 800);
+        ShaderHistory.Hide(tank, first, false, 100);
+        Assert.True(r.enabled);
+        ShaderHistory.Hide(tank, first, false, 800);
+        Assert.False(r.enabled);
+        ShaderHistory.Remove(tank, second, false);
         Assert.False(r.enabled);
         ShaderHistory.Remove(tank, first, false);
-        Assert.True(r.enabled);
-        ShaderHistory.Hide(tank, second, false, 1);
-        ShaderHistory.Remove(tank, second, false);
         Assert.True(r.enabled);
     }
 
