@@ -1,6 +1,11 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
+/// <summary>
+/// Base of the behaviours built from text settings: Apply builds the real components when this
+/// one starts, after the scene has set the settings.
+/// </summary>
 public abstract class DynamicBehaviour : MonoBehaviour
 {
     public class Created
@@ -19,13 +24,19 @@ public abstract class DynamicBehaviour : MonoBehaviour
 
     public abstract Created Apply();
 
+    void Start()
+    {
+        Apply();
+    }
+
     protected float ParseFloat(string S)
     {
-        return 0;
+        return float.Parse(S, CultureInfo.InvariantCulture);
     }
 
     protected bool ParseBool(string S)
     {
-        return false;
+        string L = S.ToLowerInvariant();
+        return L == "1" || L == "yes" || L == "true";
     }
 }
