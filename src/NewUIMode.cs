@@ -338,6 +338,7 @@ public class NewUIMode : MonoBehaviour {
                 foreach (Interaction I in OCs) {
                     GameObject Entry = FindAssetNamed("SinglePoint", Values);
                     Entry.SetActive(true);
+                    VisibleItems.Add(new VisibleItem(Entry, true));
                     GameObject TX = FindAssetNamed("PointName", Entry);
                     Text T = TX.GetComponent<Text>();
                     T.text = "Look Inside";

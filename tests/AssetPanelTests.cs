@@ -166,21 +166,18 @@ public class AssetPanelTests : PlayerTest, IDisposable
         Viewer v = Open();
         GameObject pump = Click(v, "Pump 1", 0.7f);
         SharedProperty trip = pump.GetComponents<SharedProperty>().First(p => p.Name == "Trip");
-        GameObject scrollbar = NewUIMode.FindAssetNamed("Scrollbar", Panel().Values);
         Assert.DoesNotContain("Pump Trip", Rows(Panel().Values));
-        Assert.False(scrollbar.activeSelf);
+        Assert.Equal("Look Inside = ", Rows(Panel().Values)[0]);
 
         trip.Value = "1";
         Player.Frame();
-        Assert.Contains("Pump Trip", Rows(Panel().Values));
-        Assert.True(scrollbar.activeSelf);
+        Assert.Equal("Pump Trip", Rows(Panel().Values)[1]);
         Player.Execute("press Pump Trip");
         Assert.Contains("OpenURL: http://" + Address + "/alert/9001", Log.ToString());
 
         trip.Value = "0";
         Player.Frame();
         Assert.DoesNotContain("Pump Trip", Rows(Panel().Values));
-        Assert.False(scrollbar.activeSelf);
     }
 
     [Fact]
