@@ -26,7 +26,13 @@ public class ControlSystem
 
     public static bool IsUIElementActive()
     {
-        return false;
+        UnityEngine.EventSystems.EventSystem ES = UnityEngine.EventSystems.EventSystem.current;
+        if (ES == null || ES.currentSelectedGameObject == null)
+        {
+            return false;
+        }
+        UnityEngine.UI.InputField Field = ES.currentSelectedGameObject.GetComponent<UnityEngine.UI.InputField>();
+        return Field != null && Field.isFocused;
     }
 
     public static bool BlockoutTest(Vector2 Point)

@@ -1,0 +1,417 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class EditorTests : PlayerTest, IDisposable
+{
+    /// <summary>The asset server stand-in's data file that the example ships.</summary>
+    const string DataFile = "stubs/AssetServer/data.txt";
+
+    public new void Dispose()
+    {
+        VEMouseUI.DisableSelection = false;
+        EnvironmentConstraints.OffsetX = 0;
+        EnvironmentConstraints.OffsetY = 0;
+        OptimisedEnvBuild.InvertY = false;
+        Scenes.AssetServer = "127.0.0.1:8086";
+        base.Dispose();
+    }
+
+    [Fact]
+    public void SigningInMovingByKeysAndSavingStoresTheLocationOnTheServer()
+    {
+        string data = Serve();
+        Viewer v = Scenes.BuildViewer();
+        Player.Frame();
+        GameObject pump = Site(v, "Pump 1");
+        Player.Execute("click " + Front(v, pump));
+        Player.Execute("key KeypadDivide");
+        Until(() => v.Server.IsEditor);
+        Assert.True(v.Server.IsEditor);
+        Assert.False(v.Editor.EditInterface.activeSelf);
+
+        Player.Execute("key KeypadDivide");
+        Assert.True(v.Editor.EditInterface.activeSelf);
+        Player.Execute("hold Keypad6");
+        Player.Execute("wait 0.5");
+        Player.Execute("release Keypad6");
+        Assert.InRange(pump.transform.position.x, 10.4f, 10.6f);
+        Assert.Equal(pump.transform.position.x.ToString(), v.Editor.TranslatePanelX.text);
+
+        Player.Execute("key KeypadEnter");
+        string sent = EnvironmentConstraints.UnityToARDI(pump.transform.position).ToString().Trim('(', ')');
+        Until(() => Read(data).Contains(sent));
+        Assert.Contains(sent, Read(data));
+    }
+
+    [Fact]
+    public void PanelFieldsMoveScaleAndTurnTheAsset()
+    {
+        Viewer v = Edit("Tank 1");
+        GameObject tank = Site(v, "Tank 1");
+        Text help = v.Editor.ControlDisplay.GetComponent<Instructionator>().Instruction;
+        Assert.Equal("Move", help.text);
+        Assert.Equal(Color.yellow, Key(v, "4").color);
+        Assert.Equal(Color.white, Key(v, "8").color);
+        Player.Execute("wait 2");
+        Assert.Equal(Color.yellow, Key(v, "8").color);
+
+        Assert.Equal("-10", v.Editor.TranslatePanelX.text);
+        Player.Execute("press TranslateX -12");
+        Player.Execute("press TranslateY 4");
+        Player.Execute("press TranslateZ 5");
+        Assert.True(tank.transform.position == new Vector3(-12, 5, 4));
+
+        // Scale is shown against the original scale (6 for the tank).
+        Player.Execute("press Scale");
+        Assert.Equal("1", v.Editor.ScalePanelX.text);
+        Player.Execute("press ScaleX 2");
+        Assert.True(tank.transform.localScale == new Vector3(12, 6, 6));
+
+        Player.Execute("press Rotate");
+        Assert.Equal("Adjust Angle", help.text);
+        Player.Execute("press RotateY 90");
+        Assert.Equal(90f, tank.transform.localEulerAngles.y, 3);
+    }
+
+    [Fact]
+    public void ScaleKeysStretchAndGrowAndTheLockEvensTheAxes()
+    {
+        Viewer v = Edit("Pump 1");
+        GameObject pump = Site(v, "Pump 1");
+        Player.Execute("press Scale");
+        Player.Execute("hold LeftShift");
+        Player.Execute("hold Keypad6");
+        Player.Execute("wait 1");
+        Player.Execute("release Keypad6");
+        Player.Execute("release LeftShift");
+        Vector3 s = pump.transform.localScale;
+        Assert.True(s.x > 2.05f);
+        Assert.Equal(2f, s.y, 4);
+        Assert.Equal(2f, s.z, 4);
+
+        Player.Execute("hold KeypadPlus");
+        Player.Execute("release KeypadPlus");
+        Assert.True(pump.transform.localScale.y > 2f);
+        Assert.Equal(pump.transform.localScale.x / 2f, float.Parse(v.Editor.ScalePanelX.text), 4);
+
+        Player.Execute("press Lock");
+        s = pump.transform.localScale;
+        Assert.Equal(s.z, s.x);
+        Assert.Equal(s.z, s.y);
+    }
+
+    [Fact]
+    public void RotateByControlStepAndByDraggingOnTheAdjuster()
+    {
+        Viewer v = Edit("Pump 1");
+        GameObject pump = Site(v, "Pump 1");
+        Player.Execute("press Rotate");
+        Player.Execute("hold LeftControl");
+        Player.Execute("key Keypad4");
+        Player.Execute("release LeftControl");
+        Assert.Equal(315f, pump.transform.eulerAngles.y, 3);
+        Assert.Equal("315", v.Editor.RotatePanelY.text);
+
+        // The pump turns with the pointer about its centre: a quarter turn to face +X.
+        Player.Execute("mouse " + Front(v, pump));
+        Player.Execute("down 0");
+        Player.Execute("mouse " + At(v, new Vector3(14, 1, 0)));
+        Player.Execute("up 0");
+        Assert.Equal(45f, pump.transform.eulerAngles.y, 1);
+        Assert.True(pump.transform.position == new Vector3(10, 1, 0));
+        Assert.Same(v.Site.transform, pump.transform.parent);
+    }
+
+    [Fact]
+    public void DraggingOnTheAdjusterSnapsToTheNextPlaceInARow()
+    {
+        Viewer v = Scenes.BuildViewer();
+        v.Server.IsEditor = true;
+        GameObject pump = Scenes.Asset(v, "Pump 3", 110, new Vector3(0, 1, -10), Scenes.Mat("Steel", Color.gray), "Pump", "Water");
+        Player.Frame();
+        Player.Execute("click " + Front(v, pump));
+        Player.Execute("key KeypadDivide");
+
+        // Pumps 1 and 2 stand 6 apart at x 10 and 16: the next place is x 22.
+        Player.Execute("mouse " + Front(v, pump));
+        Player.Execute("down 0");
+        Player.Execute("mouse " + At(v, new Vector3(28, 1, 0)));
+        Assert.Equal(28f, pump.transform.position.x, 1);
+        Assert.True(v.Editor.SnapIndicator.activeSelf);
+        Assert.True(v.Editor.SnapIndicator.transform.position == new Vector3(22, 1, 0));
+
+        Player.Execute("mouse " + At(v, new Vector3(21, 1, 0)));
+        Player.Execute("up 0");
+        Assert.True(pump.transform.position == new Vector3(22, 1, 0));
+        Assert.False(v.Editor.SnapIndicator.activeSelf);
+        Assert.True(v.Rig.enabled);
+    }
+
+    [Fact]
+    public void CopyAlignsTheAssetToTheSourceAndCopiesItsBehavioursOnTheServer()
+    {
+        string data = Serve();
+        Viewer v = Edit("Pump 2");
+        GameObject source = Site(v, "Pump 1");
+        GameObject copy = Site(v, "Pump 2");
+        source.transform.rotation = Quaternion.Euler(0, 30, 0);
+        source.transform.localScale = new Vector3(3, 3, 3);
+        Player.Execute("press TranslateY 0.5");
+        Player.Execute("press TranslateZ 1.5");
+        string before = Read(data);
+
+        // Clicks do not select while editing: the source is chosen as the panel's walker does.
+        Player.Execute("press Copy");
+        v.Mouse.Select(source, "Values", false);
+        Player.Frame();
+        Assert.Same(copy, v.Mouse.GetSelection());
+        Assert.True(v.Editor.EditorPanelTranslate.activeSelf);
+        // Near axes (height, depth) are aligned; the far one (x, 6 away) is kept.
+        Assert.True(copy.transform.position == new Vector3(16, 1, 0));
+        Assert.Equal(30f, copy.transform.eulerAngles.y, 3);
+        Assert.True(copy.transform.localScale == new Vector3(3, 3, 3));
+
+        Until(() => Read(data) != before);
+        Assert.NotEqual(before, Read(data));
+    }
+
+    [Fact]
+    public void ConnectLinksTheNextAssetClickedAndStoresTheLink()
+    {
+        string data = Serve();
+        Viewer v = Edit("Pump 1");
+        GameObject pump = Site(v, "Pump 1");
+        GameObject board = Site(v, "Switchboard");
+        Player.Execute("press Connect");
+        Assert.False(v.Editor.AssetAdjuster.activeSelf);
+        Player.Execute("click " + Front(v, board));
+
+        RelatedTo link = Array.Find(pump.GetComponents<RelatedTo>(), r => r.Relationship == "Int_Connected");
+        Assert.Same(board, link.Target);
+        Assert.True(link.Forwards);
+        RelatedTo back = Array.Find(board.GetComponents<RelatedTo>(), r => r.Relationship == "Int_Connected");
+        Assert.Same(pump, back.Target);
+        Assert.False(back.Forwards);
+        Assert.Same(pump, v.Mouse.GetSelection());
+
+        // A second click links nothing more.
+        Player.Execute("click " + Front(v, Site(v, "Valve 1")));
+        Assert.Single(Array.FindAll(pump.GetComponents<RelatedTo>(), r => r.Relationship == "Int_Connected"));
+
+        Until(() => Read(data).Contains("Int_Connected"));
+        Assert.Contains("Int_Connected", Read(data));
+    }
+
+    [Fact]
+    public void RelocatePlacesTheAssetWithThePointerAndSavesIt()
+    {
+        string data = Serve();
+        Viewer v = Edit("Pump 1");
+        GameObject pump = Site(v, "Pump 1");
+        Player.Execute("press Relocate");
+        Player.Execute("mouse " + At(v, new Vector3(-5, 0, -8)));
+        Assert.True(pump.transform.position == new Vector3(-5, 1, -8));
+        Player.Execute("click " + At(v, new Vector3(-4, 0, -6)));
+        Assert.True(pump.transform.position == new Vector3(-4, 1, -6));
+        Assert.False(v.Camera.GetComponent<AssetPlacementUI>().enabled);
+
+        // Saved, so leaving editing keeps it where it was placed.
+        Player.Execute("key KeypadDivide");
+        Assert.False(v.Editor.EditInterface.activeSelf);
+        Assert.True(pump.transform.position == new Vector3(-4, 1, -6));
+
+        string sent = EnvironmentConstraints.UnityToARDI(pump.transform.position).ToString().Trim('(', ')');
+        Until(() => Read(data).Contains(sent));
+        Assert.Contains(sent, Read(data));
+    }
+
+    [Fact]
+    public void RevertPutsTheAssetBackAndLetsShiftClickedItemsGo()
+    {
+        Viewer v = Edit("Pump 1");
+        GameObject pump = Site(v, "Pump 1");
+        GameObject valve = Site(v, "Valve 1");
+        Player.Execute("hold LeftShift");
+        Player.Execute("click " + Front(v, valve));
+        Player.Execute("release LeftShift");
+        Assert.Same(pump.transform, valve.transform.parent);
+
+        Player.Execute("hold Keypad2");
+        Player.Execute("wait 0.5");
+        Player.Execute("release Keypad2");
+        Assert.True(pump.transform.position.z > 0.4f);
+        Assert.Equal(pump.transform.position.z, valve.transform.position.z, 4);
+
+        // The extra item comes back with the asset and goes back to its own parent.
+        Player.Execute("press Revert");
+        Assert.True(pump.transform.position == new Vector3(10, 1, 0));
+        Assert.Same(v.Site.transform, valve.transform.parent);
+        Assert.True(valve.transform.position == new Vector3(-20, 0.5f, 0));
+    }
+
+    [Fact]
+    public void AttachedAssetsArePlacedFromWhatTheyFollowPlusTheirOffsets()
+    {
+        Viewer v = Edit("Pump 2 Gauge");
+        GameObject gauge = Site(v, "Pump 2 Gauge");
+        GameObject actuator = Site(v, "Valve 1 Actuator");
+        Site(v, "Tank 1").transform.position = new Vector3(-10, 3, 5);
+        Player.Frame();
+        Assert.True(gauge.transform.position == new Vector3(16, 2.5f, 0));
+        Assert.True(Site(v, "Tank 1 Outlet").transform.position == new Vector3(-6.5f, 0.5f, 5));
+        Assert.True(actuator.transform.position == new Vector3(-20, 2, 0));
+
+        // Keys move a follower by its offset, which places it anew each frame.
+        Player.Execute("hold Keypad6");
+        Player.Execute("wait 0.5");
+        Player.Execute("release Keypad6");
+        FollowPosition follow = gauge.GetComponent<FollowPosition>();
+        Assert.True(follow.Offset.x > 0.4f);
+        Assert.True(gauge.transform.position == new Vector3(16, 1, 0) + follow.Offset);
+        Player.Execute("press Rotate");
+        Player.Execute("hold LeftControl");
+        Player.Execute("key Keypad6");
+        Player.Execute("release LeftControl");
+        Assert.Equal(45f, follow.ROffset.y, 3);
+        Assert.Equal(45f, gauge.transform.eulerAngles.y, 3);
+
+        Player.Execute("key KeypadDivide");
+        Player.Execute("click " + Front(v, actuator));
+        Player.Execute("key KeypadDivide");
+        Player.Execute("hold Keypad6");
+        Player.Execute("wait 0.5");
+        Player.Execute("release Keypad6");
+        Assert.True(actuator.transform.position.x > -19.5f);
+        Assert.Equal(-20f - actuator.GetComponent<ConnectAssets>().Offset.x, actuator.transform.position.x, 4);
+    }
+
+    [Fact]
+    public void ServerCoordinatesMapBothWaysWithTheOffsetsAndInvertY()
+    {
+        EnvironmentConstraints.OffsetX = 1000;
+        EnvironmentConstraints.OffsetY = 2000;
+        Vector3 unity = new Vector3(5, 2, 3);
+        Assert.True(EnvironmentConstraints.UnityToARDI(unity) == new Vector3(1005, 2003, 2));
+        Assert.True(EnvironmentConstraints.ARDIToUnity(new Vector3(1005, 2003, 2)) == unity);
+        OptimisedEnvBuild.InvertY = true;
+        Assert.True(EnvironmentConstraints.UnityToARDI(unity) == new Vector3(1005, 1997, 2));
+        Assert.True(EnvironmentConstraints.ARDIToUnity(new Vector3(1005, 1997, 2)) == unity);
+
+        // The panel shows and takes server coordinates.
+        Viewer v = Edit("Pump 1");
+        GameObject pump = Site(v, "Pump 1");
+        Assert.Equal("1010", v.Editor.TranslatePanelX.text);
+        Assert.Equal("2000", v.Editor.TranslatePanelY.text);
+        Assert.Equal("1", v.Editor.TranslatePanelZ.text);
+        Player.Execute("press TranslateY 1990");
+        Assert.True(pump.transform.position == new Vector3(10, 1, 10));
+    }
+
+    [Fact]
+    public void BadPanelInputShowsTheCurrentValuesAgain()
+    {
+        Viewer v = Edit("Pump 1");
+        GameObject pump = Site(v, "Pump 1");
+        Player.Execute("press TranslateX ten");
+        Assert.Equal("10", v.Editor.TranslatePanelX.text);
+        Assert.True(pump.transform.position == new Vector3(10, 1, 0));
+
+        Player.Execute("press Scale");
+        Player.Execute("press ScaleY one");
+        Assert.Equal("1", v.Editor.ScalePanelY.text);
+        Assert.True(pump.transform.localScale == new Vector3(2, 2, 2));
+
+        Player.Execute("press Rotate");
+        Player.Execute("press RotateZ -");
+        Assert.Equal("0", v.Editor.RotatePanelZ.text);
+        Assert.True(pump.transform.rotation == Quaternion.identity);
+    }
+
+    /// <summary>The viewer with the asset of that name selected by a click and editing started by an editor.</summary>
+    static Viewer Edit(string asset)
+    {
+        Viewer v = Scenes.BuildViewer();
+        v.Server.IsEditor = true;
+        Player.Frame();
+        Player.Execute("click " + Front(v, Site(v, asset)));
+        Player.Execute("key KeypadDivide");
+        Assert.True(v.Editor.EditInterface.activeSelf);
+        return v;
+    }
+
+    static GameObject Site(Viewer v, string name)
+    {
+        return v.Site.transform.Find(name).gameObject;
+    }
+
+    static Image Key(Viewer v, string name)
+    {
+        return v.Editor.ControlDisplay.transform.Find(name).GetComponent<Image>();
+    }
+
+    /// <summary>A point low on the asset's front face, clear of what stands before it.</summary>
+    static string Front(Viewer v, GameObject g)
+    {
+        Bounds b = g.GetComponent<Collider>().bounds;
+        return At(v, new Vector3(b.center.x, b.min.y + b.size.y * 0.15f, b.min.z));
+    }
+
+    static string At(Viewer v, Vector3 world)
+    {
+        Vector3 p = v.Camera.WorldToScreenPoint(world);
+        return p.x.ToString(CultureInfo.InvariantCulture) + " " + p.y.ToString(CultureInfo.InvariantCulture);
+    }
+
+    /// <summary>
+    /// Starts the asset server stand-in in-process on a free port, over a copy of the example's data
+    /// file; returns the copy.
+    /// </summary>
+    static string Serve()
+    {
+        string data = Path.GetTempFileName();
+        TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+        free.Start();
+        int port = ((IPEndPoint)free.LocalEndpoint).Port;
+        free.Stop();
+#if ASSETSERVER
+        string root = AppDomain.CurrentDomain.BaseDirectory;
+        while (!Directory.Exists(Path.Combine(root, "stubs")))
+        {
+            root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
+        }
+        File.Copy(Path.Combine(root, DataFile), data, true);
+        AssetServer.Start(port, data);
+#endif
+        Scenes.AssetServer = "127.0.0.1:" + port;
+        return data;
+    }
+
+    static string Read(string path)
+    {
+        try
+        {
+            return File.ReadAllText(path);
+        }
+        catch (IOException)
+        {
+            return string.Empty;
+        }
+    }
+
+    /// <summary>Runs frames, as time passes, until the condition holds or five seconds are up.</summary>
+    static void Until(Func<bool> condition)
+    {
+        for (int i = 0; i < 500 && !condition(); i++)
+        {
+            Thread.Sleep(10);
+            Player.Frame();
+        }
+    }
+}
