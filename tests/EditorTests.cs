@@ -5,16 +5,20 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
 public class EditorTests : PlayerTest, IDisposable
 {
-    /// <summary>The asset server stand-in's data file that the example ships.</summary>
-    const string DataFile = "stubs/AssetServer/data.txt";
+    Action StopServer;
 
     public new void Dispose()
     {
+        if (StopServer != null)
+        {
+            StopServer();
+        }
         VEMouseUI.DisableSelection = false;
         EnvironmentConstraints.OffsetX = 0;
         EnvironmentConstraints.OffsetY = 0;
@@ -45,9 +49,9 @@ public class EditorTests : PlayerTest, IDisposable
         Assert.Equal(pump.transform.position.x.ToString(), v.Editor.TranslatePanelX.text);
 
         Player.Execute("key KeypadEnter");
-        string sent = EnvironmentConstraints.UnityToARDI(pump.transform.position).ToString().Trim('(', ')');
-        Until(() => Read(data).Contains(sent));
-        Assert.Contains(sent, Read(data));
+        string sent = "asset\t101\t" + Server(pump.transform.position) + "\t";
+        Until(() => Record(data, 101).StartsWith(sent));
+        Assert.StartsWith(sent, Record(data, 101));
     }
 
     [Fact]
@@ -61,6 +65,13 @@ public class EditorTests : PlayerTest, IDisposable
         Assert.Equal(Color.white, Key(v, "8").color);
         Player.Execute("wait 2");
         Assert.Equal(Color.yellow, Key(v, "8").color);
+
+        // Typing in a field does not toggle editing.
+        EventSystem.current.SetSelectedGameObject(v.Editor.TranslatePanelX.gameObject);
+        v.Editor.TranslatePanelX.isFocused = true;
+        Player.Execute("key KeypadDivide");
+        Assert.True(v.Editor.EditInterface.activeSelf);
+        v.Editor.TranslatePanelX.isFocused = false;
 
         Assert.Equal("-10", v.Editor.TranslatePanelX.text);
         Player.Execute("press TranslateX -12");
@@ -158,35 +169,34 @@ public class EditorTests : PlayerTest, IDisposable
     public void CopyAlignsTheAssetToTheSourceAndCopiesItsBehavioursOnTheServer()
     {
         string data = Serve();
-        Viewer v = Edit("Pump 2");
+        Viewer v = Edit("Switchboard", true);
         GameObject source = Site(v, "Pump 1");
-        GameObject copy = Site(v, "Pump 2");
+        GameObject copy = Site(v, "Switchboard");
         source.transform.rotation = Quaternion.Euler(0, 30, 0);
         source.transform.localScale = new Vector3(3, 3, 3);
-        Player.Execute("press TranslateY 0.5");
-        Player.Execute("press TranslateZ 1.5");
-        string before = Read(data);
+        Player.Execute("press TranslateX 10.5");
 
-        // Clicks do not select while editing: the source is chosen as the panel's walker does.
+        // Clicks do not select while editing: the source is reached by the relationship walker.
         Player.Execute("press Copy");
-        v.Mouse.Select(source, "Values", false);
+        Player.Execute("press Relationships");
+        Player.Execute("gui Power to Pump 1");
         Player.Frame();
         Assert.Same(copy, v.Mouse.GetSelection());
         Assert.True(v.Editor.EditorPanelTranslate.activeSelf);
-        // Near axes (height, depth) are aligned; the far one (x, 6 away) is kept.
-        Assert.True(copy.transform.position == new Vector3(16, 1, 0));
+        // The near axis (x, half a unit off) is aligned; the far one (z, 12 away) is kept.
+        Assert.True(copy.transform.position == new Vector3(10, 1, 12));
         Assert.Equal(30f, copy.transform.eulerAngles.y, 3);
         Assert.True(copy.transform.localScale == new Vector3(3, 3, 3));
 
-        Until(() => Read(data) != before);
-        Assert.NotEqual(before, Read(data));
+        Until(() => Record(data, 105).EndsWith("\tOpenChildren;DigitalAlarmResponse"));
+        Assert.EndsWith("\tOpenChildren;DigitalAlarmResponse", Record(data, 105));
     }
 
     [Fact]
     public void ConnectLinksTheNextAssetClickedAndStoresTheLink()
     {
         string data = Serve();
-        Viewer v = Edit("Pump 1");
+        Viewer v = Edit("Pump 1", true);
         GameObject pump = Site(v, "Pump 1");
         GameObject board = Site(v, "Switchboard");
         Player.Execute("press Connect");
@@ -205,8 +215,8 @@ public class EditorTests : PlayerTest, IDisposable
         Player.Execute("click " + Front(v, Site(v, "Valve 1")));
         Assert.Single(Array.FindAll(pump.GetComponents<RelatedTo>(), r => r.Relationship == "Int_Connected"));
 
-        Until(() => Read(data).Contains("Int_Connected"));
-        Assert.Contains("Int_Connected", Read(data));
+        Until(() => Read(data).Contains("relationship\t101\tInt_Connected\t105"));
+        Assert.Contains("relationship\t101\tInt_Connected\t105", Read(data));
     }
 
     [Fact]
@@ -227,9 +237,9 @@ public class EditorTests : PlayerTest, IDisposable
         Assert.False(v.Editor.EditInterface.activeSelf);
         Assert.True(pump.transform.position == new Vector3(-4, 1, -6));
 
-        string sent = EnvironmentConstraints.UnityToARDI(pump.transform.position).ToString().Trim('(', ')');
-        Until(() => Read(data).Contains(sent));
-        Assert.Contains(sent, Read(data));
+        string sent = "asset\t101\t" + Server(pump.transform.position) + "\t";
+        Until(() => Record(data, 101).StartsWith(sent));
+        Assert.StartsWith(sent, Record(data, 101));
     }
 
     [Fact]
@@ -334,13 +344,21 @@ public class EditorTests : PlayerTest, IDisposable
         Assert.True(pump.transform.rotation == Quaternion.identity);
     }
 
-    /// <summary>The viewer with the asset of that name selected by a click and editing started by an editor.</summary>
-    static Viewer Edit(string asset)
+    /// <summary>
+    /// The viewer with the asset of that name selected by a click and editing started: by an editor,
+    /// or after signing in to the asset server.
+    /// </summary>
+    static Viewer Edit(string asset, bool signIn = false)
     {
         Viewer v = Scenes.BuildViewer();
-        v.Server.IsEditor = true;
+        v.Server.IsEditor = !signIn;
         Player.Frame();
         Player.Execute("click " + Front(v, Site(v, asset)));
+        if (signIn)
+        {
+            Player.Execute("key KeypadDivide");
+            Until(() => v.Server.IsEditor);
+        }
         Player.Execute("key KeypadDivide");
         Assert.True(v.Editor.EditInterface.activeSelf);
         return v;
@@ -370,10 +388,10 @@ public class EditorTests : PlayerTest, IDisposable
     }
 
     /// <summary>
-    /// Starts the asset server stand-in in-process on a free port, over a copy of the example's data
-    /// file; returns the copy.
+    /// Starts the asset server stand-in on a free port over a copy of the example's data file, and
+    /// points the viewer at it; returns the copy.
     /// </summary>
-    static string Serve()
+    string Serve()
     {
         string data = Path.GetTempFileName();
         TcpListener free = new TcpListener(IPAddress.Loopback, 0);
@@ -386,11 +404,30 @@ public class EditorTests : PlayerTest, IDisposable
         {
             root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
         }
-        File.Copy(Path.Combine(root, DataFile), data, true);
-        AssetServer.Start(port, data);
+        File.Copy(Path.Combine(root, "stubs/AssetServer/AssetData.txt"), data, true);
+        StopServer = AssetServer.Start(port, data).Stop;
 #endif
         Scenes.AssetServer = "127.0.0.1:" + port;
         return data;
+    }
+
+    /// <summary>A position as the editor sends it: server coordinates, one decimal.</summary>
+    static string Server(Vector3 position)
+    {
+        return EnvironmentConstraints.UnityToARDI(position).ToString().Trim('(', ')');
+    }
+
+    /// <summary>The data file's record of that asset.</summary>
+    static string Record(string data, int id)
+    {
+        foreach (string line in Read(data).Split('\n'))
+        {
+            if (line.StartsWith("asset\t" + id + "\t"))
+            {
+                return line.TrimEnd('\r');
+            }
+        }
+        return string.Empty;
     }
 
     static string Read(string path)
