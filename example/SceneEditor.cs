@@ -85,7 +85,10 @@ public static partial class Scenes
         follow.Target = v.Site.transform.Find("Pump 2").gameObject;
         follow.Offset = new Vector3(0, 1.5f, 0);
         GameObject outlet = Fitting(v, "Tank 1 Outlet", 108, fitting, "Outlet");
-        Link(outlet, "Outlet", v.Site.transform.Find("Tank 1").gameObject);
+        RelatedTo from = outlet.AddComponent<RelatedTo>();
+        from.Relationship = "Outlet";
+        from.Forwards = true;
+        from.Target = v.Site.transform.Find("Tank 1").gameObject;
         DynamicPath path = outlet.AddComponent<DynamicPath>();
         path.Relationship = "Outlet";
         path.Offset = new Vector3(3.5f, -2.5f, 0);
