@@ -12,12 +12,14 @@ using Xunit;
 public class EditorTests : PlayerTest, IDisposable
 {
     Action StopServer;
+    string Data;
 
     public new void Dispose()
     {
         if (StopServer != null)
         {
             StopServer();
+            File.Delete(Data);
         }
         VEMouseUI.DisableSelection = false;
         EnvironmentConstraints.OffsetX = 0;
@@ -406,6 +408,7 @@ public class EditorTests : PlayerTest, IDisposable
         }
         File.Copy(Path.Combine(root, "stubs/AssetServer/AssetData.txt"), data, true);
         StopServer = AssetServer.Start(port, data).Stop;
+        Data = data;
 #endif
         Scenes.AssetServer = "127.0.0.1:" + port;
         return data;
