@@ -19,6 +19,9 @@ public class EditorTests : PlayerTest, IDisposable
         if (StopServer != null)
         {
             StopServer();
+        }
+        if (Data != null)
+        {
             File.Delete(Data);
         }
         VEMouseUI.DisableSelection = false;
@@ -395,7 +398,7 @@ public class EditorTests : PlayerTest, IDisposable
     /// </summary>
     string Serve()
     {
-        string data = Path.GetTempFileName();
+        string data = Data = Path.GetTempFileName();
         TcpListener free = new TcpListener(IPAddress.Loopback, 0);
         free.Start();
         int port = ((IPEndPoint)free.LocalEndpoint).Port;
@@ -408,7 +411,6 @@ public class EditorTests : PlayerTest, IDisposable
         }
         File.Copy(Path.Combine(root, "stubs/AssetServer/AssetData.txt"), data, true);
         StopServer = AssetServer.Start(port, data).Stop;
-        Data = data;
 #endif
         Scenes.AssetServer = "127.0.0.1:" + port;
         return data;
