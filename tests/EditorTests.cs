@@ -403,7 +403,6 @@ public class EditorTests : PlayerTest, IDisposable
         free.Start();
         int port = ((IPEndPoint)free.LocalEndpoint).Port;
         free.Stop();
-#if ASSETSERVER
         string root = AppDomain.CurrentDomain.BaseDirectory;
         while (!Directory.Exists(Path.Combine(root, "stubs")))
         {
@@ -411,7 +410,6 @@ public class EditorTests : PlayerTest, IDisposable
         }
         File.Copy(Path.Combine(root, "stubs/AssetServer/AssetData.txt"), data, true);
         StopServer = AssetServer.Start(port, data).Stop;
-#endif
         Scenes.AssetServer = "127.0.0.1:" + port;
         return data;
     }
