@@ -17,7 +17,9 @@ public static partial class Scenes
         v.Fader.DefaultAlpha = 0.1f;
         v.Core.AddComponent<EnvironmentConstraints>();
         v.Core.AddComponent<RelationshipDetails>();
-        v.Core.AddComponent<CollabConnection>();
+        CollabConnection group = v.Core.AddComponent<CollabConnection>();
+        group.Address = CollabAddress;
+        group.IsBroadcasting = true;
         v.Core.AddComponent<Collaboration>().Address = CollabAddress;
     }
 
@@ -28,6 +30,16 @@ public static partial class Scenes
         v.Perspective = viewpoints.AddComponent<PerspectiveUI>();
         v.Perspective.PIP = UI("PIP", viewpoints.transform);
         v.Perspective.PIP.SetActive(false);
+        // The button copied for each saved viewpoint: switch to it, or erase it with its child button.
+        Button view = Btn("ViewpointButton", viewpoints.transform, "Viewpoint", null);
+        PerspectiveCamera pc = view.gameObject.AddComponent<PerspectiveCamera>();
+        view.onClick.AddListener(pc.SwitchToCamera);
+        Btn("EraseViewpoint", view.transform, "X", pc.EraseCamera, 110, 0);
+        view.gameObject.SetActive(false);
+        v.Perspective.ButtonTemplate = view.gameObject;
+        v.Perspective.Cameras.Add(Viewpoint("Overview", new Vector3(0, 0, 0), new Vector3(45, 0, 0), 80));
+        v.Perspective.Cameras.Add(Viewpoint("Pump Station", new Vector3(10, 1, 0), new Vector3(15, -90, 0), 12));
+        v.Perspective.Cameras.Add(Viewpoint("Levels", new Vector3(0, 4, 30), new Vector3(-10, 180, 0), 10));
 
         GameObject focus = UI("FocusPanel", v.Canvas.transform);
         Text heading = Label("Heading", focus.transform, string.Empty);
@@ -50,5 +62,15 @@ public static partial class Scenes
         v.Rig.ObjectHeading = heading;
         v.Rig.ObjectContent = content;
         v.Rig.PerspUI = v.Perspective;
+    }
+
+    static PerspectiveUI.CameraDetails Viewpoint(string name, Vector3 pivot, Vector3 angles, float distance)
+    {
+        PerspectiveUI.CameraDetails d = new PerspectiveUI.CameraDetails();
+        d.Name = name;
+        d.Position = pivot;
+        d.Rotation = Quaternion.Euler(angles);
+        d.Distance = distance;
+        return d;
     }
 }

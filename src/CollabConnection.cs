@@ -1,16 +1,174 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using UnityEngine;
 
+/// <summary>
+/// The viewer's link to its collaboration group on the collaboration server at Address (port
+/// 5225): BroadcastToGroup sends a "GROUP|" line that the server relays to the other viewers, and
+/// the lines they send are applied here on the main thread.
+/// </summary>
 public class CollabConnection : MonoBehaviour
 {
     public static CollabConnection Instance;
     public bool IsBroadcasting;
+    public string Address;
+
+    Thread LinkThread;
+    TcpClient Client;
+    TextWriter Writer;
+    readonly Queue<string> Received = new Queue<string>();
+
+    // Set while a received line is applied, so the broadcasts it causes are not sent back.
+    bool Applying;
 
     void Awake()
     {
         Instance = this;
     }
 
+    void Start()
+    {
+        LinkThread = new Thread(Link);
+        LinkThread.Start();
+    }
+
+    void OnDestroy()
+    {
+        if (LinkThread != null)
+        {
+            LinkThread.Abort();
+            LinkThread = null;
+        }
+        if (Client != null)
+        {
+            Client.Close();
+        }
+    }
+
+    /// <summary>
+    /// Runs on its own thread until destroyed (Mono can lose the abort, hence the loop's test):
+    /// reconnects when the server closes the link and 10 seconds after a failed connect, and
+    /// queues the group lines that arrive.
+    /// </summary>
+    void Link()
+    {
+        while (LinkThread != null)
+        {
+            try
+            {
+                Client = new TcpClient();
+                Client.Connect(IPAddress.Parse(Address), 5225);
+                Stream S = Client.GetStream();
+                TextReader Reader = new StreamReader(S);
+                lock (Received)
+                {
+                    Writer = new StreamWriter(S);
+                }
+                string Line;
+                while ((Line = Reader.ReadLine()) != null)
+                {
+                    if (Line.StartsWith("GROUP|"))
+                    {
+                        lock (Received)
+                        {
+                            Received.Enqueue(Line.Substring(6));
+                        }
+                    }
+                }
+            }
+            catch (ThreadAbortException)
+            {
+                // Rethrown at the end of this block, which ends the thread.
+            }
+            catch (Exception)
+            {
+                Thread.Sleep(10000);
+            }
+            finally
+            {
+                lock (Received)
+                {
+                    Writer = null;
+                }
+            }
+        }
+    }
+
     public void BroadcastToGroup(string Message)
     {
+        if (Applying)
+        {
+            return;
+        }
+        lock (Received)
+        {
+            if (Writer == null)
+            {
+                return;
+            }
+            try
+            {
+                Writer.WriteLine("GROUP|" + Message);
+                Writer.Flush();
+            }
+            catch (IOException E)
+            {
+                Debug.Log("Could not send to the collaboration group - " + E.Message);
+            }
+        }
+    }
+
+    void Update()
+    {
+        while (true)
+        {
+            string Message;
+            lock (Received)
+            {
+                if (Received.Count == 0)
+                {
+                    return;
+                }
+                Message = Received.Dequeue();
+            }
+            Applying = true;
+            try
+            {
+                Apply(Message);
+            }
+            finally
+            {
+                Applying = false;
+            }
+        }
+    }
+
+    /// <summary>Does what the sending viewer did: "COMMAND^argument".</summary>
+    void Apply(string Message)
+    {
+        string[] Parts = Message.Split(new char[] { '^' }, 2);
+        string Argument = Parts.Length > 1 ? Parts[1] : string.Empty;
+        switch (Parts[0])
+        {
+            case "TOGGLETOOLBAR":
+                IconToolbar.Instance.Toggle();
+                break;
+            case "RUNSCRIPT":
+                ScriptSystem2.Run(gameObject, "<script>" + Argument + "</script>");
+                break;
+            case "SELECTLEVEL":
+                FindObjectOfType<LevelUI>().SoloLevel(Argument);
+                break;
+            case "TOGGLELEVEL":
+                FindObjectOfType<LevelUI>().MuteLevel(Argument);
+                break;
+            case "CLOSESELECTED":
+                VEMouseUI.Instance.Deselect();
+                break;
+        }
     }
 }

@@ -25,16 +25,22 @@ public class Collaboration : MonoBehaviour
 		if (MonitorThread != null)
 		{
 			MonitorThread.Abort();
+			MonitorThread = null;
+		}
+		if (Client != null)
+		{
+			Client.Close();
 		}
 	}
 
 	/// <summary>
-	/// Reconnects forever; a closed connection reconnects at once, only a failed connect waits 10
-	/// seconds.
+	/// Reconnects until destroyed; a closed connection reconnects at once, only a failed connect
+	/// waits 10 seconds. Mono can lose an abort that lands while an exception is handled, so the
+	/// loop also ends once OnDestroy has cleared MonitorThread.
 	/// </summary>
 	private void ClientThread()
 	{
-		while (true)
+		while (MonitorThread != null)
 		{
 			try
 			{
