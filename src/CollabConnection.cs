@@ -51,13 +51,14 @@ public class CollabConnection : MonoBehaviour
 
     /// <summary>
     /// Runs on its own thread until destroyed (Mono can lose the abort, hence the loop's test):
-    /// reconnects when the server closes the link and 10 seconds after a failed connect, and
-    /// queues the group lines that arrive.
+    /// queues the group lines that arrive, reconnects at once when the server closes the link and
+    /// 10 seconds after a failed connect or a broken link.
     /// </summary>
     void Link()
     {
         while (LinkThread != null)
         {
+            bool Failed = false;
             try
             {
                 Client = new TcpClient();
@@ -80,20 +81,18 @@ public class CollabConnection : MonoBehaviour
                     }
                 }
             }
-            catch (ThreadAbortException)
-            {
-                // Rethrown at the end of this block, which ends the thread.
-            }
             catch (Exception)
             {
-                Thread.Sleep(10000);
+                // A ThreadAbortException goes on at the end of this block and ends the thread.
+                Failed = true;
             }
-            finally
+            lock (Received)
             {
-                lock (Received)
-                {
-                    Writer = null;
-                }
+                Writer = null;
+            }
+            if (Failed)
+            {
+                Thread.Sleep(10000);
             }
         }
     }
