@@ -61,20 +61,6 @@ public class ControlSystem
         return false;
     }
 
-    /// <summary>
-    /// An IMGUI window calls this from OnGUI each frame it is drawn, with its rect in GUI
-    /// coordinates; the rects of the last drawn frame block the view's mouse input.
-    /// </summary>
-    public static void Blockout(Rect Window)
-    {
-        if (WindowFrame != Time.frameCount)
-        {
-            Windows.Clear();
-            WindowFrame = Time.frameCount;
-        }
-        Windows.Add(Window);
-    }
-
     /// <summary>False when the GUI point is inside a window drawn in this frame or the one before.</summary>
     public static bool BlockoutTest(Vector2 Point)
     {
@@ -90,5 +76,19 @@ public class ControlSystem
             }
         }
         return true;
+    }
+
+    /// <summary>
+    /// An IMGUI window calls this from OnGUI each frame it is drawn, with its rect in GUI
+    /// coordinates; the rects of the last drawn frame block the view's mouse input.
+    /// </summary>
+    public static void Blockout(Rect Window)
+    {
+        if (WindowFrame != Time.frameCount)
+        {
+            Windows.Clear();
+            WindowFrame = Time.frameCount;
+        }
+        Windows.Add(Window);
     }
 }

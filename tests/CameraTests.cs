@@ -214,6 +214,10 @@ public class CameraTests : PlayerTest
         Assert.Equal(-40f, v.Camera.transform.localPosition.z);
         Drag(0, 640, 100, 740, 100);
         Assert.Equal(20f, v.Rig.transform.localEulerAngles.y, 3);
+        // The next scene counts frames from 0 again: leave it no window.
+        Object.Destroy(GameObject.Find("Window"));
+        Player.Frame();
+        ControlSystem.Blockout(new Rect());
 
         Object.Destroy(v.Rig.gameObject);
         Player.Frame();
