@@ -38,6 +38,7 @@ public class PopupListMenu : MonoBehaviour
     {
         if (Open)
         {
+            ControlSystem.Blockout(Area);
             GUI.Window(GetInstanceID(), Area, List, Title);
         }
     }

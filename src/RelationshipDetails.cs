@@ -26,7 +26,9 @@ public class RelationshipDetails : MonoBehaviour
     {
         if (Target != null)
         {
-            GUI.Window(GetInstanceID(), new Rect(40, 100, 240, 60 + 25 * Rels.Count), List, Label(Target) + " Relationships");
+            Rect Area = new Rect(40, 100, 240, 60 + 25 * Rels.Count);
+            ControlSystem.Blockout(Area);
+            GUI.Window(GetInstanceID(), Area, List, Label(Target) + " Relationships");
         }
     }
 

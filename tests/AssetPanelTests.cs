@@ -137,6 +137,9 @@ public class AssetPanelTests : PlayerTest, IDisposable
 
         Player.Execute("press Speed Pump 2");
         Assert.Contains("OpenURL: http://" + Address + "/chart/trend/live/104/6", Log.ToString());
+        Player.Execute("press 1480");
+        Player.Frame();
+        Assert.Contains("Pump 2 - Speed: 1480", GUI.Shown);
     }
 
     [Fact]

@@ -169,6 +169,10 @@ public class CollabTests : PlayerTest
             peer.Send("CLOSESELECTED^0");
             Until(() => v.Mouse.GetSelection() == null);
 
+            peer.Send("RUNSCRIPT^<setoption Option=\"voxel\" Mode=\"True\" />");
+            Until(() => v.Toolbar.DMB.Voxelise);
+            Assert.Equal(Color.green, v.Toolbar.ToggleVoxel.color);
+
             // None of that came back: the next line is this viewer's own action.
             Player.Execute("press Roof");
             Assert.Equal("SELECTLEVEL^Roof", peer.Next());

@@ -76,11 +76,7 @@ namespace UnityEngine
         /// <summary>The stand-in's own: every label and text that the last GUI pass showed, in order.</summary>
         public static readonly List<string> Shown = new List<string>();
 
-        /// <summary>The stand-in's own: the windows that the last GUI pass drew.</summary>
-        public static readonly List<Rect> Windows = new List<Rect>();
-
         private static readonly List<string> showing = new List<string>();
-        private static readonly List<Rect> windowsDrawing = new List<Rect>();
 
         internal static void Click(string label) { pending = label; }
 
@@ -89,7 +85,6 @@ namespace UnityEngine
             active = pending;
             pending = null;
             showing.Clear();
-            windowsDrawing.Clear();
         }
 
         internal static void EndFrame()
@@ -101,8 +96,6 @@ namespace UnityEngine
             active = null;
             Shown.Clear();
             Shown.AddRange(showing);
-            Windows.Clear();
-            Windows.AddRange(windowsDrawing);
         }
 
         internal static void Reset()
@@ -110,7 +103,6 @@ namespace UnityEngine
             pending = null;
             active = null;
             Shown.Clear();
-            Windows.Clear();
             matrix = Matrix4x4.identity;
         }
 
@@ -150,7 +142,6 @@ namespace UnityEngine
         public static Rect Window(int id, Rect clientRect, WindowFunction func, string text)
         {
             Show(text);
-            windowsDrawing.Add(clientRect);
             func(id);
             return clientRect;
         }
