@@ -32,8 +32,6 @@ namespace UnityEngine
         internal static bool pointerOverUI;
 
         public static Vector3 mousePosition { get { return m_MousePosition; } }
-        public static bool anyKey { get { return held.Count > 0 || mouseHeld[0] || mouseHeld[1] || mouseHeld[2]; } }
-        public static bool anyKeyDown { get { return down.Count > 0 || mouseDown[0] || mouseDown[1] || mouseDown[2]; } }
 
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
@@ -75,7 +73,6 @@ namespace UnityEngine
             return axes.TryGetValue(axisName, out value) ? value : 0f;
         }
 
-        public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
 
         /// <summary>The stand-in's own: sets a named axis (a controller stick or trigger) until changed.</summary>
         public static void SetAxis(string axisName, float value) { axes[axisName] = value; }
@@ -116,9 +113,6 @@ namespace UnityEngine
         }
 
         public static void Scroll(float notches) { scroll += notches * 0.1f; }
-
-        /// <summary>The stand-in's own: whether the pointer is over a UI element (IsPointerOverGameObject).</summary>
-        public static void PointerOverUI(bool over) { pointerOverUI = over; }
 
         internal static void EndFrame()
         {

@@ -78,15 +78,6 @@ namespace UnityEngine
         public string text { get { return done ? m_Text : string.Empty; } }
         public string error { get { return done ? m_Error : null; } }
 
-        /// <summary>The stand-in's own: blocks until the request is done (for hosts and tests).</summary>
-        public void WaitUntilDone()
-        {
-            while (!done)
-            {
-                Thread.Sleep(5);
-            }
-        }
-
         public void Dispose() { }
     }
 }

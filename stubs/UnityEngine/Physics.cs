@@ -18,8 +18,6 @@ namespace UnityEngine
         }
 
         public Bounds bounds { get { return WorldBounds.Of(transform, LocalBounds); } }
-
-        public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
     }
 
     public class BoxCollider : Collider
@@ -55,7 +53,6 @@ namespace UnityEngine
         public Collider collider;
 
         public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
     }
 
     public static class Physics

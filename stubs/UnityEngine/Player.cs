@@ -185,10 +185,6 @@ namespace UnityEngine
 
         private static bool Ready(object waiting)
         {
-            if (waiting is WaitForSeconds)
-            {
-                return Time.time >= ((WaitForSeconds)waiting).until;
-            }
             if (waiting is WWW)
             {
                 return ((WWW)waiting).isDone;
@@ -559,8 +555,6 @@ namespace UnityEngine
         public static float time;
         public static int frameCount;
         public static float deltaTime { get { return Player.FrameTime; } }
-        public static float realtimeSinceStartup { get { return time; } }
-        public static float timeSinceLevelLoad { get { return time; } }
     }
 
     public static class Screen
@@ -586,7 +580,6 @@ namespace UnityEngine
         public static void Log(object message) { Write(string.Empty, message); }
         public static void LogWarning(object message) { Write("Warning: ", message); }
         public static void LogError(object message) { Write("Error: ", message); }
-        public static void LogException(Exception e) { Write("Exception: ", e.Message); }
     }
 
     public static class PlayerPrefs
@@ -596,16 +589,12 @@ namespace UnityEngine
         public static bool HasKey(string key) { return values.ContainsKey(key); }
         public static void DeleteKey(string key) { values.Remove(key); }
         public static void DeleteAll() { values.Clear(); }
-        public static void Save() { }
         public static void SetInt(string key, int value) { values[key] = value; }
         public static void SetFloat(string key, float value) { values[key] = value; }
-        public static void SetString(string key, string value) { values[key] = value; }
         public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue) { object v; return values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue; }
         public static float GetFloat(string key) { return GetFloat(key, 0f); }
         public static float GetFloat(string key, float defaultValue) { object v; return values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue; }
-        public static string GetString(string key) { return GetString(key, string.Empty); }
-        public static string GetString(string key, string defaultValue) { object v; return values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
     }
 
     public static class Resources
@@ -623,10 +612,6 @@ namespace UnityEngine
 
     public static class Application
     {
-        public static bool isPlaying = true;
-        public static string dataPath = Directory.GetCurrentDirectory();
-
         public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
-        public static void Quit() { }
     }
 }

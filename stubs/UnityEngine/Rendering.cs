@@ -76,7 +76,6 @@ namespace UnityEngine
         }
 
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
         public bool HasProperty(string propertyName)
         {
@@ -94,8 +93,6 @@ namespace UnityEngine
     public class Mesh : Object
     {
         public Vector3[] vertices = new Vector3[0];
-        public Vector3[] normals = new Vector3[0];
-        public Vector2[] uv = new Vector2[0];
         public int[] triangles = new int[0];
 
         public Bounds bounds
@@ -226,7 +223,6 @@ namespace UnityEngine
             points[index] = position;
         }
 
-        public Vector3 GetPosition(int index) { return points[index]; }
     }
 
     public class TextMesh : Component
@@ -246,7 +242,6 @@ namespace UnityEngine
     {
         public float fieldOfView = 60f;
         public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
         public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 1f);
 
         public static Camera main
@@ -269,8 +264,6 @@ namespace UnityEngine
         }
 
         public float aspect { get { return (float)Screen.width / Screen.height; } }
-        public int pixelWidth { get { return Screen.width; } }
-        public int pixelHeight { get { return Screen.height; } }
 
         private float TanHalf { get { return Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad); } }
 
@@ -290,13 +283,6 @@ namespace UnityEngine
             float x = (local.x / (local.z * TanHalf * aspect) + 1f) * 0.5f * Screen.width;
             float y = (local.y / (local.z * TanHalf) + 1f) * 0.5f * Screen.height;
             return new Vector3(x, y, local.z);
-        }
-
-        public Vector3 ScreenToWorldPoint(Vector3 pos)
-        {
-            Ray r = ScreenPointToRay(pos);
-            Vector3 dirLocal = Quaternion.Inverse(transform.rotation) * r.direction;
-            return transform.position + r.direction * (pos.z / dirLocal.z);
         }
     }
 

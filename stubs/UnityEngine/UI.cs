@@ -16,8 +16,6 @@ namespace UnityEngine.Events
 
         public void RemoveAllListeners() { listeners.Clear(); }
 
-        public int GetListenerCount() { return listeners.Count; }
-
         internal UnityEventBase CloneWith(Func<Delegate, Delegate> remap)
         {
             UnityEventBase copy = (UnityEventBase)Activator.CreateInstance(GetType(), true);
@@ -33,7 +31,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction call) { listeners.Remove(call); }
 
         public void Invoke()
         {
@@ -48,7 +45,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
 
         public void Invoke(T0 arg0)
         {
@@ -86,15 +82,9 @@ namespace UnityEngine.UI
         public Color color = Color.white;
     }
 
-    public class Image : Graphic
-    {
-        public float fillAmount = 1f;
-    }
+    public class Image : Graphic { }
 
-    public class RawImage : Graphic
-    {
-        public Texture texture;
-    }
+
 
     public class Text : Graphic
     {
@@ -105,32 +95,12 @@ namespace UnityEngine.UI
     public struct ColorBlock
     {
         public Color normalColor;
-        public Color highlightedColor;
-        public Color pressedColor;
-        public Color disabledColor;
-        public float colorMultiplier;
-        public float fadeDuration;
-
-        public static ColorBlock defaultColorBlock
-        {
-            get
-            {
-                ColorBlock c = new ColorBlock();
-                c.normalColor = Color.white;
-                c.highlightedColor = new Color(0.96f, 0.96f, 0.96f, 1f);
-                c.pressedColor = new Color(0.78f, 0.78f, 0.78f, 1f);
-                c.disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f);
-                c.colorMultiplier = 1f;
-                c.fadeDuration = 0.1f;
-                return c;
-            }
-        }
     }
 
     public class Selectable : Behaviour
     {
         public bool interactable = true;
-        public ColorBlock colors = ColorBlock.defaultColorBlock;
+        public ColorBlock colors = new ColorBlock { normalColor = Color.white };
     }
 
     public class Button : Selectable
@@ -162,29 +132,6 @@ namespace UnityEngine.UI
                 {
                     m_Value = v;
                     onValueChanged.Invoke(v);
-                }
-            }
-        }
-    }
-
-    public class Toggle : Selectable
-    {
-        [Serializable]
-        public class ToggleEvent : UnityEvent<bool> { }
-
-        private bool m_IsOn;
-
-        public ToggleEvent onValueChanged = new ToggleEvent();
-
-        public bool isOn
-        {
-            get { return m_IsOn; }
-            set
-            {
-                if (value != m_IsOn)
-                {
-                    m_IsOn = value;
-                    onValueChanged.Invoke(value);
                 }
             }
         }
