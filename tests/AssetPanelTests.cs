@@ -34,7 +34,7 @@ public class AssetPanelTests : PlayerTest, IDisposable
             free.Start();
             int port = ((IPEndPoint)free.LocalEndpoint).Port;
             free.Stop();
-            string data = Path.GetTempFileName();
+            string data = Path.Combine(Path.GetTempPath(), "AssetPanelTests.txt");
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AssetData.txt"), data, true);
             AssetServer.Start(port, data);
             Address = "127.0.0.1:" + port;
