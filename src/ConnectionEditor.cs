@@ -27,34 +27,26 @@ public class ConnectionEditor : MonoBehaviour
         {
             return;
         }
-        GameObject Hit = InteriorRaycast.Cast(Camera.main.ScreenPointToRay(Input.mousePosition));
-        for (Transform T = Hit != null ? Hit.transform : null; T != null; T = T.parent)
+        GameObject To = VEMouseUI.AssetUnderPointer();
+        if (To != null && To != From)
         {
-            Identity To = T.GetComponent<Identity>();
-            if (To != null && !To.Secondary)
-            {
-                if (T.gameObject != From)
-                {
-                    Connect(From, To);
-                }
-                return;
-            }
+            Connect(From, To);
         }
     }
 
-    void Connect(GameObject G, Identity To)
+    void Connect(GameObject G, GameObject To)
     {
         RelatedTo F = G.AddComponent<RelatedTo>();
         F.Relationship = Relationship;
         F.Forwards = true;
-        F.Target = To.gameObject;
-        RelatedTo B = To.gameObject.AddComponent<RelatedTo>();
+        F.Target = To;
+        RelatedTo B = To.AddComponent<RelatedTo>();
         B.Relationship = Relationship;
         B.Forwards = false;
         B.Target = G;
         From = null;
         ARDIServer Srv = DataCore.GetCore().GetComponent<ARDIServer>();
-        Srv.CallAPI("asset/connect?from=" + G.GetComponent<Identity>().ARDIID + "&to=" + To.ARDIID + "&relationship=" + System.Uri.EscapeDataString(Relationship), Connected);
+        Srv.CallAPI("asset/connect?from=" + G.GetComponent<Identity>().ARDIID + "&to=" + To.GetComponent<Identity>().ARDIID + "&relationship=" + System.Uri.EscapeDataString(Relationship), Connected);
     }
 
     void Connected(string Reply)

@@ -36,18 +36,30 @@ public class VEMouseUI : MonoBehaviour
         {
             return;
         }
+        // While walking relationships, the walk goes on from the clicked asset.
+        GameObject Asset = AssetUnderPointer();
+        if (Asset != null)
+        {
+            Select(Asset, CurrentMode == SpecialModes.walker ? "Relationships" : "Values", false);
+        }
+    }
+
+    /// <summary>
+    /// The asset under the pointer: the object hit, or the asset that a part with a secondary
+    /// Identity belongs to; null when no asset is there.
+    /// </summary>
+    public static GameObject AssetUnderPointer()
+    {
         GameObject Hit = InteriorRaycast.Cast(Camera.main.ScreenPointToRay(Input.mousePosition));
-        // A part with a secondary Identity selects the asset it belongs to. While walking
-        // relationships, the walk goes on from the clicked asset.
         for (Transform T = Hit != null ? Hit.transform : null; T != null; T = T.parent)
         {
             Identity ID = T.GetComponent<Identity>();
             if (ID != null && !ID.Secondary)
             {
-                Select(T.gameObject, CurrentMode == SpecialModes.walker ? "Relationships" : "Values", false);
-                return;
+                return T.gameObject;
             }
         }
+        return null;
     }
 
     public GameObject GetSelection()
