@@ -10,6 +10,7 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading;
+using System.Web;
 
 public class AssetServer
 {
@@ -162,22 +163,6 @@ public class AssetServer
     /// <summary>The fields of a form POST (application/x-www-form-urlencoded).</summary>
     static NameValueCollection ReadForm(HttpListenerRequest Request)
     {
-        NameValueCollection Form = new NameValueCollection();
-        if (!Request.HasEntityBody)
-        {
-            return Form;
-        }
-        string Body = new StreamReader(Request.InputStream, Encoding.UTF8).ReadToEnd();
-        foreach (string Pair in Body.Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
-        {
-            string[] KV = Pair.Split(new[] { '=' }, 2);
-            Form[Unescape(KV[0])] = KV.Length > 1 ? Unescape(KV[1]) : string.Empty;
-        }
-        return Form;
-    }
-
-    static string Unescape(string S)
-    {
-        return Uri.UnescapeDataString(S.Replace('+', ' '));
+        return HttpUtility.ParseQueryString(Request.HasEntityBody ? new StreamReader(Request.InputStream, Encoding.UTF8).ReadToEnd() : string.Empty);
     }
 }
