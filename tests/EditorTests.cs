@@ -54,9 +54,7 @@ public class EditorTests : PlayerTest, IDisposable
         Assert.Equal(pump.transform.position.x.ToString(), v.Editor.TranslatePanelX.text);
 
         Player.Execute("key KeypadEnter");
-        string sent = "asset\t101\t" + Server(pump.transform.position) + "\t";
-        Until(() => Record(data, 101).StartsWith(sent));
-        Assert.StartsWith(sent, Record(data, 101));
+        Saved(data, 101, pump.transform.position);
     }
 
     [Fact]
@@ -242,9 +240,7 @@ public class EditorTests : PlayerTest, IDisposable
         Assert.False(v.Editor.EditInterface.activeSelf);
         Assert.True(pump.transform.position == new Vector3(-4, 1, -6));
 
-        string sent = "asset\t101\t" + Server(pump.transform.position) + "\t";
-        Until(() => Record(data, 101).StartsWith(sent));
-        Assert.StartsWith(sent, Record(data, 101));
+        Saved(data, 101, pump.transform.position);
     }
 
     [Fact]
@@ -418,6 +414,14 @@ public class EditorTests : PlayerTest, IDisposable
     static string Server(Vector3 position)
     {
         return EnvironmentConstraints.UnityToARDI(position).ToString().Trim('(', ')');
+    }
+
+    /// <summary>Waits until the server's data holds that asset at that position, as the editor sends it.</summary>
+    static void Saved(string data, int id, Vector3 position)
+    {
+        string sent = "asset\t" + id + "\t" + Server(position) + "\t";
+        Until(() => Record(data, id).StartsWith(sent));
+        Assert.StartsWith(sent, Record(data, id));
     }
 
     /// <summary>The data file's record of that asset.</summary>
