@@ -4,14 +4,13 @@ using UnityEngine.UI;
 public static partial class Scenes
 {
     /// <summary>The asset editor and its panels, the adjuster, and the site's attached assets.</summary>
-    static void BuildEditor(Viewer v)
+    static void BuildEditor(Viewer v, GameObject host)
     {
         // The signed-in user: an editor on the asset server's data.
         InterScene user = InterScene.Get();
         user.Username = "engineer";
         user.Password = "engineer";
 
-        GameObject host = Obj("Editor", null);
         EditorMode ed = host.AddComponent<EditorMode>();
         host.AddComponent<ConnectionEditor>().enabled = false;
         v.Editor = ed;
@@ -95,7 +94,7 @@ public static partial class Scenes
         GameObject actuator = Fitting(v, "Valve 1 Actuator", 109, fitting, "Actuator");
         ConnectAssets connect = actuator.AddComponent<ConnectAssets>();
         connect.ConnectedTo = v.Site.transform.Find("Valve 1").gameObject;
-        connect.Offset = new Vector3(0, -1.5f, 0);
+        connect.Offset = new Vector3(0, -0.75f, 0);
     }
 
     static GameObject ModeButton(EditorMode ed, GameObject ui, string name, string label, EditorMode.EditingMode mode, int i)

@@ -51,12 +51,15 @@ public static partial class Scenes
         new GameObject("Sun", typeof(Light));
         BuildCore(v);
         BuildCanvas(v);
+        // Built before the camera rig, so the editor runs first in each frame: a drag it starts
+        // turns the rig off before the rig can take the same click.
+        GameObject editor = Obj("Editor", null);
         BuildCamera(v);
         BuildSite(v);
         BuildLongwall(v);
         BuildToolbar(v);
         BuildPanel(v);
-        BuildEditor(v);
+        BuildEditor(v, editor);
         return v;
     }
 

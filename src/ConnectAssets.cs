@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Keeps its object connected to ConnectedTo: Offset is the way from this object to it, in
-/// ConnectedTo's turned frame; ROffset (Euler degrees) turns it from ConnectedTo's rotation.
+/// ConnectedTo's frame; ROffset (Euler degrees) turns it from ConnectedTo's rotation.
 /// </summary>
 public class ConnectAssets : MonoBehaviour
 {
@@ -17,6 +17,6 @@ public class ConnectAssets : MonoBehaviour
             return;
         }
         transform.rotation = ConnectedTo.transform.rotation * Quaternion.Euler(ROffset);
-        transform.position = ConnectedTo.transform.position - ConnectedTo.transform.rotation * Offset;
+        transform.position = ConnectedTo.transform.position - ConnectedTo.transform.TransformVector(Offset);
     }
 }

@@ -220,7 +220,8 @@ public class EditorMode : MonoBehaviour {
         }
         else
         {
-            //Z Smallest
+            //Y or Z Smallest
+            CurrentScale.z = Mathf.Min(CurrentScale.y, CurrentScale.z);
             Vector3 Rescale = new Vector3(CurrentScale.z, CurrentScale.z, CurrentScale.z);
             if (NewScale.x < 0)
             {
@@ -249,6 +250,8 @@ public class EditorMode : MonoBehaviour {
         {
             EM = EditingMode.None;
         }
+        // Connect mode turns the connection editor back on; any other mode ends its wait.
+        GetComponent<ConnectionEditor>().enabled = false;
         if (EM != EditingMode.None)
         {
             Line.enabled = false;
@@ -1169,9 +1172,9 @@ public class EditorMode : MonoBehaviour {
                             case TranslateApplyMode.followasset:
                                 FollowPosition FP1 = (FollowPosition)TranslateApply;
                                 // FollowPosition takes its offset in the follower's local frame,
-                                // so the world delta is converted through the follower's
+                                // so the world delta is converted into it through the follower's
                                 // transform.
-                                Vector3 Mvm = FP1.gameObject.transform.TransformVector(Movement);
+                                Vector3 Mvm = FP1.gameObject.transform.InverseTransformVector(Movement);
                                 FP1.Offset += Mvm;
                                 break;
                             case TranslateApplyMode.followrel:
@@ -1180,10 +1183,10 @@ public class EditorMode : MonoBehaviour {
                                 break;
                             case TranslateApplyMode.connected:
                                 ConnectAssets CA = (ConnectAssets)TranslateApply;
-                                // The delta is negated and converted through the connected-to
-                                // asset's transform before it is added to the ConnectAssets
+                                // The delta is negated and converted into the connected-to
+                                // asset's frame before it is added to the ConnectAssets
                                 // offset.
-                                Movement = CA.ConnectedTo.transform.TransformVector(-Movement);
+                                Movement = CA.ConnectedTo.transform.InverseTransformVector(-Movement);
                                 CA.Offset += Movement;
                                 break;
                         }

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Keeps its object on Target: turned by ROffset (Euler degrees) from Target's rotation, and
-/// placed at Offset taken in its own turned frame.
+/// placed at Offset taken in its own frame.
 /// </summary>
 public class FollowPosition : MonoBehaviour
 {
@@ -17,6 +17,6 @@ public class FollowPosition : MonoBehaviour
             return;
         }
         transform.rotation = Target.transform.rotation * Quaternion.Euler(ROffset);
-        transform.position = Target.transform.position + transform.rotation * Offset;
+        transform.position = Target.transform.position + transform.TransformVector(Offset);
     }
 }

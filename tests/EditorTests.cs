@@ -115,10 +115,10 @@ public class EditorTests : PlayerTest, IDisposable
         Assert.True(pump.transform.localScale.y > 2f);
         Assert.Equal(pump.transform.localScale.x / 2f, float.Parse(v.Editor.ScalePanelX.text), 4);
 
+        // The smallest axis (y here) is taken for all three, mirroring kept.
+        pump.transform.localScale = new Vector3(2, -1, 3);
         Player.Execute("press Lock");
-        s = pump.transform.localScale;
-        Assert.Equal(s.z, s.x);
-        Assert.Equal(s.z, s.y);
+        Assert.True(pump.transform.localScale == new Vector3(1, -1, 1));
     }
 
     [Fact]
@@ -165,7 +165,18 @@ public class EditorTests : PlayerTest, IDisposable
         Player.Execute("up 0");
         Assert.True(pump.transform.position == new Vector3(22, 1, 0));
         Assert.False(v.Editor.SnapIndicator.activeSelf);
+
+        // The rig took no part in the drag: moving the pointer leaves the view, a drag on the
+        // ground still turns it.
         Assert.True(v.Rig.enabled);
+        Quaternion view = v.Rig.transform.rotation;
+        Player.Execute("mouse 100 100");
+        Player.Frame();
+        Assert.True(v.Rig.transform.rotation == view);
+        Player.Execute("down 0");
+        Player.Execute("mouse 300 100");
+        Player.Execute("up 0");
+        Assert.False(v.Rig.transform.rotation == view);
     }
 
     [Fact]
@@ -214,8 +225,15 @@ public class EditorTests : PlayerTest, IDisposable
         Assert.False(back.Forwards);
         Assert.Same(pump, v.Mouse.GetSelection());
 
-        // A second click links nothing more.
+        // A second click links nothing more, nor does a shift-click (an extra item) after Connect
+        // is left for Move.
         Player.Execute("click " + Front(v, Site(v, "Valve 1")));
+        Player.Execute("press Connect");
+        Player.Execute("press Move");
+        Player.Execute("hold LeftShift");
+        Player.Execute("click " + At(v, board.transform.position + new Vector3(0, 0.7f, -1)));
+        Player.Execute("release LeftShift");
+        Assert.Same(pump.transform, board.transform.parent);
         Assert.Single(Array.FindAll(pump.GetComponents<RelatedTo>(), r => r.Relationship == "Int_Connected"));
 
         Until(() => Read(data).Contains("relationship\t101\tInt_Connected\t105"));
@@ -279,19 +297,23 @@ public class EditorTests : PlayerTest, IDisposable
         Assert.True(Site(v, "Tank 1 Outlet").transform.position == new Vector3(-6.5f, 0.5f, 5));
         Assert.True(actuator.transform.position == new Vector3(-20, 2, 0));
 
-        // Keys move a follower by its offset, which places it anew each frame.
-        Player.Execute("hold Keypad6");
-        Player.Execute("wait 0.5");
-        Player.Execute("release Keypad6");
         FollowPosition follow = gauge.GetComponent<FollowPosition>();
-        Assert.True(follow.Offset.x > 0.4f);
-        Assert.True(gauge.transform.position == new Vector3(16, 1, 0) + follow.Offset);
         Player.Execute("press Rotate");
         Player.Execute("hold LeftControl");
         Player.Execute("key Keypad6");
+        Player.Execute("key Keypad6");
         Player.Execute("release LeftControl");
-        Assert.Equal(45f, follow.ROffset.y, 3);
-        Assert.Equal(45f, gauge.transform.eulerAngles.y, 3);
+        Assert.Equal(90f, follow.ROffset.y, 3);
+        Assert.Equal(90f, gauge.transform.eulerAngles.y, 3);
+
+        // Keys move a follower, turned or not, by its offset, which places it anew each frame.
+        Player.Execute("press Move");
+        Player.Execute("hold Keypad6");
+        Player.Execute("wait 0.5");
+        Player.Execute("release Keypad6");
+        Assert.InRange(gauge.transform.position.x, 16.4f, 16.6f);
+        Assert.Equal(2.5f, gauge.transform.position.y, 4);
+        Assert.Equal(0f, gauge.transform.position.z, 4);
 
         Player.Execute("key KeypadDivide");
         Player.Execute("click " + Front(v, actuator));
@@ -299,8 +321,9 @@ public class EditorTests : PlayerTest, IDisposable
         Player.Execute("hold Keypad6");
         Player.Execute("wait 0.5");
         Player.Execute("release Keypad6");
-        Assert.True(actuator.transform.position.x > -19.5f);
-        Assert.Equal(-20f - actuator.GetComponent<ConnectAssets>().Offset.x, actuator.transform.position.x, 4);
+        // Connected to a valve of scale 2, it still moves by the keys' step.
+        Assert.InRange(actuator.transform.position.x, -19.6f, -19.4f);
+        Assert.Equal(2f, actuator.transform.position.y, 4);
     }
 
     [Fact]
