@@ -16,7 +16,8 @@ public class ModelConfig : MonoBehaviour {
 	}
 
 	public void ChangeColor () {
-		G.GetComponent<MeshRenderer>().material.SetColor("_Paint",new Color(255,255,255,255));	
+		foreach(MeshRenderer mr in G.GetComponentsInChildren<MeshRenderer>())
+			mr.material.SetColor("_Paint",new Color(255,255,255,255));
 	}
 	
 	public void OnGUI(){

@@ -49,7 +49,8 @@ public class ModelPreviewTD : MonoBehaviour {
 	}
 
 	public void ChangeColor () {
-		G.GetComponent<MeshRenderer>().material.SetColor("_Paint",CP.CurrentColor);	
+		foreach(Renderer r in G.GetComponentsInChildren<Renderer>())
+			r.material.SetColor("_Paint",CP.CurrentColor);
 	}
 	
 	public void LoadModel(){

@@ -137,14 +137,16 @@ public class PreviewTests : PlayerTest, IDisposable
     [Fact]
     public void PickerPaintsAndCCyclesTheBackground()
     {
-        ModelPreviewTD p = Open(this, "wedge.obj");
-        MeshRenderer r = Model(p).GetComponent<MeshRenderer>();
-        Assert.Equal(new Color(0, 1, 0, 1), r.material.GetColor("_Paint"));
+        // Every drawn part of a two-part model: the plate and the arm.
+        ModelPreviewTD p = Open(this, "arm.fbx");
+        Renderer[] parts = Array.FindAll(Model(p).GetComponentsInChildren<Renderer>(), r => r.GetComponent<MeshFilter>().sharedMesh.triangles.Length > 0);
+        Assert.Equal(2, parts.Length);
+        Assert.All(parts, r => Assert.Equal(new Color(0, 1, 0, 1), r.material.GetColor("_Paint")));
         Player.Execute("press Change Colour");
-        Assert.Equal(Color.white, r.material.GetColor("_Paint"));
+        Assert.All(parts, r => Assert.Equal(Color.white, r.material.GetColor("_Paint")));
         Player.Execute("press Red 0.5");
         Player.Execute("press Blue 0");
-        Assert.Equal(new Color(0.5f, 1, 0, 1), r.material.GetColor("_Paint"));
+        Assert.All(parts, r => Assert.Equal(new Color(0.5f, 1, 0, 1), r.material.GetColor("_Paint")));
 
         Player.Execute("key C");
         Assert.Equal(new Color(0, 0, 0), Camera.main.backgroundColor);
@@ -206,6 +208,8 @@ public class PreviewTests : PlayerTest, IDisposable
         GameObject g = fbx.transform.GetChild(0).gameObject;
         Assert.Equal(10f, Largest(g.GetComponent<Renderer>().bounds), 4);
         Assert.Equal(3, g.GetComponentsInChildren<MeshCollider>().Length);
+        fbx.ChangeColor();
+        Assert.All(g.GetComponentsInChildren<Renderer>(), part => Assert.Equal(new Color(255, 255, 255, 255), part.material.GetColor("_Paint")));
     }
 
     [Fact]

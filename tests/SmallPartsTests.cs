@@ -80,7 +80,7 @@ public class SmallPartsTests : PlayerTest
             Assert.Equal(new Vector3(100, 50, 0), GUI.matrix.MultiplyPoint(new Vector3(100, 50, 0)));
             Assert.Equal(new Vector3(130, 50, 0), GUI.matrix.MultiplyPoint(new Vector3(110, 50, 0)));
             Assert.Equal(1.8f, UIScaling.ScaleDetail().Scaling, 4);
-            Assert.Equal(0.5f, UIScaling.SliderBarPercentage(sd, 10, 120, 50), 4);
+            Assert.Equal(0.5f, UIScaling.SliderBarPercentage(sd, 10, 120, 210), 4);
             Screen.dpi = 0;
             Assert.Equal(1.5f, UIScaling.Scale(0, 0).Scaling);
         }
