@@ -24,6 +24,8 @@ public static class Program
             return 2;
         }
         Player.Run(Console.In);
+        // A player's process ends when it quits, whatever threads its scripts still run.
+        Environment.Exit(0);
         return 0;
     }
 }

@@ -67,8 +67,11 @@ public class ARDIServer : MonoBehaviour
 
     public Prop GetPropertyFromName(string Name)
     {
-        Prop P;
-        Properties.TryGetValue(Name, out P);
+        Prop P = null;
+        if (Name != null)
+        {
+            Properties.TryGetValue(Name, out P);
+        }
         return P;
     }
 }

@@ -160,14 +160,35 @@ public class CollabConnection : MonoBehaviour
                 ScriptSystem2.Run(gameObject, "<script>" + Argument + "</script>");
                 break;
             case "SELECTLEVEL":
-                FindObjectOfType<LevelUI>().SoloLevel(Argument);
+                Levels(L => L.SoloLevel(Argument));
                 break;
             case "TOGGLELEVEL":
-                FindObjectOfType<LevelUI>().MuteLevel(Argument);
+                Levels(L => L.MuteLevel(Argument));
                 break;
             case "CLOSESELECTED":
                 VEMouseUI.Instance.Deselect();
                 break;
         }
+    }
+
+    /// <summary>
+    /// Solo and mute relabel the layers panel's buttons, which a closed panel hides from them and
+    /// an unopened one has not built: the panel is built if need be, and open for the call only.
+    /// </summary>
+    void Levels(Action<LevelUI> Act)
+    {
+        LevelUI L = FindObjectOfType<LevelUI>();
+        bool Open = L.Panel.activeSelf;
+        L.Panel.SetActive(true);
+        for (int i = 0; i < L.GetLevelCount(); i++)
+        {
+            if (L.GetLevel(i).MuteButton == null)
+            {
+                L.RefreshList();
+                break;
+            }
+        }
+        Act(L);
+        L.Panel.SetActive(Open);
     }
 }

@@ -124,10 +124,12 @@ public class AssetPanelTests : PlayerTest, IDisposable
     public void ValuesAreTheServersPropertiesByKindThenNameAndLive()
     {
         Viewer v = Open();
+        Scenes.Var(GameObject.Find("Pump 2"), null, "7");
         GameObject pump = Click(v, "Pump 2");
         SharedVariable[] vars = pump.GetComponents<SharedVariable>();
-        // Flow, Running, Vibration, Speed on the asset; the server knows no Vibration, and
-        // Running is a status, listed after the measurements.
+        // Flow, Running, Vibration, Speed and one with no name on the asset; the server knows no
+        // Vibration, the nameless one is skipped, and Running is a status, listed after the
+        // measurements.
         Assert.Equal(new[] { "Flow Pump 2 = " + vars[0].AsString(), "Speed Pump 2 = " + vars[3].AsString(), "Running Pump 2 = " + vars[1].AsString(), Site(pump) }, Rows(Panel().Values));
         Assert.False(NewUIMode.FindAssetNamed("Scrollbar", Panel().Values).activeSelf);
 

@@ -109,6 +109,26 @@ public class CollabTests : PlayerTest
         }
     }
 
+    [Fact]
+    public void TheExamplesProcessEndsWhenItQuitsWithItsLinksUp()
+    {
+        using (CollabServer server = CollabServer.Start("Site"))
+        {
+            ProcessStartInfo start = new ProcessStartInfo(Process.GetCurrentProcess().MainModule.FileName, "Example.exe viewer");
+            start.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            start.UseShellExecute = false;
+            start.RedirectStandardInput = true;
+            start.RedirectStandardOutput = true;
+            using (Process viewer = Process.Start(start))
+            {
+                viewer.BeginOutputReadLine();
+                Until(() => server.Users.Length == 2, 15);
+                viewer.StandardInput.WriteLine("quit");
+                Assert.True(viewer.WaitForExit(2000));
+            }
+        }
+    }
+
     /// <summary>A viewer and a second viewer's side (the peer) in a group on the server.</summary>
     static void Group(Action<Viewer, Peer, GameObject> test)
     {
@@ -118,7 +138,6 @@ public class CollabTests : PlayerTest
             Viewer v = Scenes.BuildViewer();
             Player.Frame();
             Until(() => server.Users.Length == 3);
-            Player.Execute("press Layers");
             test(v, peer, v.Toolbar.ToggleVoxel.transform.parent.gameObject);
             Player.Quit();
         }
@@ -138,6 +157,7 @@ public class CollabTests : PlayerTest
             Player.Execute("press ToolbarButton");
             Assert.True(strip.activeSelf);
             Assert.Equal("TOGGLETOOLBAR^0", peer.Next());
+            Player.Execute("press Layers");
             Player.Execute("press Level 1");
             Assert.Equal("SELECTLEVEL^Level 1", peer.Next());
             ClickOn(v, "Pump 1");
@@ -158,6 +178,7 @@ public class CollabTests : PlayerTest
             Player.Frames(5);
             Assert.True(strip.activeSelf);
 
+            // Applied by a viewer that has not opened its layers panel.
             peer.Send("SELECTLEVEL^Ground Floor");
             peer.Send("TOGGLELEVEL^Roof");
             Until(() => v.Levels.GetLevel(2).State == LevelUI.LevelDetail.StateName.movingin);
@@ -174,6 +195,7 @@ public class CollabTests : PlayerTest
             Assert.Equal(Color.green, v.Toolbar.ToggleVoxel.color);
 
             // None of that came back: the next line is this viewer's own action.
+            Player.Execute("press Layers");
             Player.Execute("press Roof");
             Assert.Equal("SELECTLEVEL^Roof", peer.Next());
         });

@@ -80,8 +80,15 @@ public class AssetServer
             byte[] Body = Encoding.UTF8.GetBytes(Reply ?? "Unknown call");
             Context.Response.StatusCode = Reply == null ? 404 : 200;
             Context.Response.ContentType = "text/plain; charset=utf-8";
-            Context.Response.OutputStream.Write(Body, 0, Body.Length);
-            Context.Response.Close();
+            try
+            {
+                Context.Response.OutputStream.Write(Body, 0, Body.Length);
+                Context.Response.Close();
+            }
+            catch (IOException)
+            {
+                // The viewer quit before its reply was sent.
+            }
         }
     }
 
