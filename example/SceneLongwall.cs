@@ -48,7 +48,7 @@ public static partial class Scenes
             Prop(body, "Pressure");
             if (previous != null)
             {
-                Link(previous, "Profile", s);
+                RelatedTo.Link(previous, "Profile", s);
             }
             else
             {

@@ -48,10 +48,10 @@ public static partial class Scenes
         // Not on the asset server (no ID), with no values of its own.
         Asset(v, "Site Office", 0, new Vector3(-40, 1.5f, 30), concrete, "Building");
 
-        Link(pump, "Pipe", tank);
-        Link(tank, "Pipe", valve);
-        Link(board, "Power", pump);
-        Link(meter, "Location", pump);
+        RelatedTo.Link(pump, "Pipe", tank);
+        RelatedTo.Link(tank, "Pipe", valve);
+        RelatedTo.Link(board, "Power", pump);
+        RelatedTo.Link(meter, "Location", pump);
     }
 
     /// <summary>An asset under the site: a box with its Identity, tags and original scale.</summary>
@@ -72,18 +72,5 @@ public static partial class Scenes
         s.Name = name;
         s.Value = value;
         return s;
-    }
-
-    /// <summary>A relationship both ways: forwards on the source, backwards on the target.</summary>
-    public static void Link(GameObject from, string relationship, GameObject to)
-    {
-        RelatedTo f = from.AddComponent<RelatedTo>();
-        f.Relationship = relationship;
-        f.Forwards = true;
-        f.Target = to;
-        RelatedTo b = to.AddComponent<RelatedTo>();
-        b.Relationship = relationship;
-        b.Forwards = false;
-        b.Target = from;
     }
 }

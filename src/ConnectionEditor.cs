@@ -36,14 +36,7 @@ public class ConnectionEditor : MonoBehaviour
 
     void Connect(GameObject G, GameObject To)
     {
-        RelatedTo F = G.AddComponent<RelatedTo>();
-        F.Relationship = Relationship;
-        F.Forwards = true;
-        F.Target = To;
-        RelatedTo B = To.AddComponent<RelatedTo>();
-        B.Relationship = Relationship;
-        B.Forwards = false;
-        B.Target = G;
+        RelatedTo.Link(G, Relationship, To);
         From = null;
         ARDIServer Srv = DataCore.GetCore().GetComponent<ARDIServer>();
         Srv.CallAPI("asset/connect?from=" + G.GetComponent<Identity>().ARDIID + "&to=" + To.GetComponent<Identity>().ARDIID + "&relationship=" + System.Uri.EscapeDataString(Relationship), Connected);
