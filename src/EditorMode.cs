@@ -704,7 +704,7 @@ public class EditorMode : MonoBehaviour {
                     // In Copy mode, selecting a second asset makes the earlier one take its
                     // aligned position, rotation and scale and fetch its behaviours; the earlier
                     // asset then goes on being edited.
-                    if (CurrentMode == EditingMode.Copy)
+                    if (CurrentMode == EditingMode.Copy && SelectedAsset != null)
                     {
                         UserInterface.Select(LastSelected, "Values", true);
                         SetMode(EditingMode.Translate);
@@ -1462,6 +1462,13 @@ public class EditorMode : MonoBehaviour {
 
     void SaveDetails(GameObject SelectedAsset)
     {
+        // An extra item is saved with its own attach mode and offsets, not the main selection's.
+        TranslateApplyMode Mode = TranslateMode;
+        MonoBehaviour Apply = TranslateApply;
+        if (AdditionalItems.Exists(A => A.Object == SelectedAsset))
+        {
+            Mode = GetTranslateMode(SelectedAsset);
+        }
         Vector3 Position = SelectedAsset.transform.position;
         Quaternion Rotation = SelectedAsset.transform.rotation;
         // lossyScale is world scale, so parent scaling is part of the saved value and is then
@@ -1469,7 +1476,7 @@ public class EditorMode : MonoBehaviour {
         Vector3 Scale = SelectedAsset.transform.lossyScale;
         // The sent values become the new baseline, so a later Revert goes back to the saved state.
         Store(SelectedAsset);
-        if (TranslateMode == TranslateApplyMode.parent)
+        if (Mode == TranslateApplyMode.parent)
         {
             Position = SelectedAsset.transform.localPosition;
             Rotation = SelectedAsset.transform.localRotation;
@@ -1508,35 +1515,36 @@ public class EditorMode : MonoBehaviour {
             }
         }
         paras[0] = ID.ARDIID;
-        // Unity's Vector3.ToString rounds to one decimal place, so the sent values lose precision.
-        paras[1] = Shave(Position.ToString());
-        paras[2] = Shave(Rotation.eulerAngles.ToString());
-        paras[3] = Shave(Scale.ToString());
+        // Four decimal places, since Unity's default Vector3 text rounds to one.
+        paras[1] = Shave(Position.ToString("F4"));
+        paras[2] = Shave(Rotation.eulerAngles.ToString("F4"));
+        paras[3] = Shave(Scale.ToString("F4"));
         // The offsets field stays empty for directly placed assets; other modes send position and
         // rotation offsets joined by "|".
         paras[4] = "";
-        if (TranslateMode != TranslateApplyMode.direct)
+        if (Mode != TranslateApplyMode.direct)
         {
-            switch (TranslateMode)
+            switch (Mode)
             {
                 case TranslateApplyMode.followasset:
                     FollowPosition F = (FollowPosition)TranslateApply;
-                    paras[4] = Shave(F.Offset.ToString()) + "|" + Shave(F.ROffset.ToString());
+                    paras[4] = Shave(F.Offset.ToString("F4")) + "|" + Shave(F.ROffset.ToString("F4"));
                     break;
                 case TranslateApplyMode.followrel:
                     DynamicPath D = (DynamicPath)TranslateApply;
-                    paras[4] = Shave(D.Offset.ToString()) +"|"+ Shave(D.ROffset.ToString());
+                    paras[4] = Shave(D.Offset.ToString("F4")) +"|"+ Shave(D.ROffset.ToString("F4"));
                     break;
                 case TranslateApplyMode.connected:
                     ConnectAssets C = (ConnectAssets)TranslateApply;
-                    paras[4] = Shave(C.Offset.ToString()) +"|"+ Shave(C.ROffset.ToString());
+                    paras[4] = Shave(C.Offset.ToString("F4")) +"|"+ Shave(C.ROffset.ToString("F4"));
                     break;
                 case TranslateApplyMode.parent:
-                    paras[4] = Shave(SelectedAsset.transform.localPosition.ToString()) +"|"+ Shave(SelectedAsset.transform.localRotation.eulerAngles.ToString());
+                    paras[4] = Shave(SelectedAsset.transform.localPosition.ToString("F4")) +"|"+ Shave(SelectedAsset.transform.localRotation.eulerAngles.ToString("F4"));
                     break;
 
             }
         }
+        TranslateApply = Apply;
         StartCoroutine(SavePosition(paras));
     }
 
@@ -1546,6 +1554,12 @@ public class EditorMode : MonoBehaviour {
     /// </summary>
     public void Revert()
     {
+        // A rotation drag still under way puts its item back on its own parent first.
+        if (MI_RotatingObject)
+        {
+            MI_SelectedObject.transform.SetParent(oldParent, true);
+            GameObject.Destroy(Rotator);
+        }
         if (LastSelected != null)
         {
             Identity ID = LastSelected.GetComponent<Identity>();
@@ -1701,6 +1715,7 @@ public class EditorMode : MonoBehaviour {
         WWW www = new WWW("http://" + ServerName + "/api/setlocation", WF);
         yield return www;
         Debug.Log("Saved Item Position - " + www.text);
+        www.Dispose();
     }
 
     /// <summary>
@@ -1856,8 +1871,10 @@ public class EditorMode : MonoBehaviour {
         if (LastSelected != null)
         {
             Identity IDC = LastSelected.GetComponent<Identity>();
-            // Unlike the other unhighlight calls, this one has no Identity check before use.
-            ScriptSystem2.Run(DataCore.GetCore(), "<script><unhighlight Target=\"#" + IDC.ARDIID + "\" /></script>");
+            if (IDC != null)
+            {
+                ScriptSystem2.Run(DataCore.GetCore(), "<script><unhighlight Target=\"#" + IDC.ARDIID + "\" /></script>");
+            }
         }
 
         if (SelectedAsset == null)

@@ -53,6 +53,8 @@ public class EditorTests : PlayerTest, IDisposable
         Assert.InRange(pump.transform.position.x, 10.4f, 10.6f);
         Assert.Equal(pump.transform.position.x.ToString(), v.Editor.TranslatePanelX.text);
 
+        // Sent to four decimal places.
+        Player.Execute("press TranslateX 10.25");
         Player.Execute("key KeypadEnter");
         Saved(data, 101, pump.transform.position);
     }
@@ -283,12 +285,24 @@ public class EditorTests : PlayerTest, IDisposable
         Assert.True(pump.transform.position == new Vector3(10, 1, 0));
         Assert.Same(v.Site.transform, valve.transform.parent);
         Assert.True(valve.transform.position == new Vector3(-20, 0.5f, 0));
+
+        // An asset in a plain group is edited as the group, which has no Identity: editing still
+        // turns off.
+        Player.Execute("key KeypadDivide");
+        GameObject tank = Site(v, "Tank 1");
+        tank.transform.SetParent(Scenes.Obj("Group", v.Site.transform).transform, true);
+        Player.Execute("click " + Front(v, tank));
+        Player.Execute("key KeypadDivide");
+        Assert.True(v.Editor.EditInterface.activeSelf);
+        Player.Execute("key KeypadDivide");
+        Assert.False(v.Editor.EditInterface.activeSelf);
     }
 
     [Fact]
     public void AttachedAssetsArePlacedFromWhatTheyFollowPlusTheirOffsets()
     {
-        Viewer v = Edit("Pump 2 Gauge");
+        string data = Serve();
+        Viewer v = Edit("Pump 2 Gauge", true);
         GameObject gauge = Site(v, "Pump 2 Gauge");
         GameObject actuator = Site(v, "Valve 1 Actuator");
         Site(v, "Tank 1").transform.position = new Vector3(-10, 3, 5);
@@ -324,6 +338,17 @@ public class EditorTests : PlayerTest, IDisposable
         // Connected to a valve of scale 2, it still moves by the keys' step.
         Assert.InRange(actuator.transform.position.x, -19.6f, -19.4f);
         Assert.Equal(2f, actuator.transform.position.y, 4);
+
+        // An extra item is saved without the actuator's offsets, the actuator with them.
+        GameObject pump = Site(v, "Pump 1");
+        Player.Execute("hold LeftShift");
+        Player.Execute("click " + Front(v, pump));
+        Player.Execute("release LeftShift");
+        Player.Execute("key KeypadEnter");
+        Saved(data, 101, pump.transform.position);
+        Saved(data, 109, actuator.transform.position);
+        Assert.Equal(string.Empty, Record(data, 101).Split('\t')[5]);
+        Assert.Contains("|", Record(data, 109).Split('\t')[5]);
     }
 
     [Fact]
@@ -433,10 +458,10 @@ public class EditorTests : PlayerTest, IDisposable
         return data;
     }
 
-    /// <summary>A position as the editor sends it: server coordinates, one decimal.</summary>
+    /// <summary>A position as the editor sends it: server coordinates, four decimals.</summary>
     static string Server(Vector3 position)
     {
-        return EnvironmentConstraints.UnityToARDI(position).ToString().Trim('(', ')');
+        return EnvironmentConstraints.UnityToARDI(position).ToString("F4").Trim('(', ')');
     }
 
     /// <summary>Waits until the server's data holds that asset at that position, as the editor sends it.</summary>

@@ -48,7 +48,7 @@ namespace UnityEngine
 
     internal static class Fmt
     {
-        public static string F(float f) { return f.ToString("F1", CultureInfo.InvariantCulture); }
+        public static string F(float f, string format = "F1") { return f.ToString(format, CultureInfo.InvariantCulture); }
     }
 
     public struct Vector2
@@ -148,6 +148,7 @@ namespace UnityEngine
         public override bool Equals(object other) { return other is Vector3 && x.Equals(((Vector3)other).x) && y.Equals(((Vector3)other).y) && z.Equals(((Vector3)other).z); }
         public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2); }
         public override string ToString() { return "(" + Fmt.F(x) + ", " + Fmt.F(y) + ", " + Fmt.F(z) + ")"; }
+        public string ToString(string format) { return "(" + Fmt.F(x, format) + ", " + Fmt.F(y, format) + ", " + Fmt.F(z, format) + ")"; }
     }
 
     public struct Quaternion
