@@ -86,8 +86,8 @@ public class ModelPreviewTD : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Uses the stored paths, so all three textures must already have been chosen and a model
-	/// loaded.
+	/// Uses the stored paths, so all three textures must already have been chosen; with no model
+	/// loaded nothing is textured.
 	/// </summary>
 	public void ReloadTextures(){
 		LoadS();
@@ -236,6 +236,8 @@ public class ModelPreviewTD : MonoBehaviour {
 
 	void LoadD()
 	{
+		// With no model loaded there is nothing to texture; the name picked is kept.
+		if(G==null) return;
 		int SZ=1024;
 		SZ=(int)new FileInfo(DiffuseName).Length;
 		byte[] tdata = new byte[SZ];
@@ -260,6 +262,7 @@ public class ModelPreviewTD : MonoBehaviour {
 
 	void LoadS()
 	{
+		if(G==null) return;
 		int SZ=1024;
 		SZ=(int)new FileInfo(SurfaceName).Length;
 		byte[] tdata = new byte[SZ];
@@ -281,6 +284,7 @@ public class ModelPreviewTD : MonoBehaviour {
 
 	void LoadN()
 	{
+		if(G==null) return;
 		int SZ=1024;
 		SZ=(int)new FileInfo(NormalMapName).Length;
 		byte[] tdata = new byte[SZ];

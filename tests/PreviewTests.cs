@@ -108,7 +108,16 @@ public class PreviewTests : PlayerTest, IDisposable
     public void TexturesLoadAndTheNormalMapSwitchesShader()
     {
         InTemp("wedge.obj", "tex.png");
-        ModelPreviewTD p = Open(this, "wedge.obj");
+        // A texture picked while no model is loaded closes the browser too.
+        ModelPreviewTD p = Scenes.BuildPreview();
+        Player.Frame();
+        Player.Execute("gui Cancel");
+        Player.Execute("press Diffuse");
+        Pick("tex.png");
+        Player.Frame();
+        Assert.Empty(GUI.Shown);
+        Player.Execute("press Load Model");
+        Pick("wedge.obj");
         MeshRenderer r = Model(p).GetComponent<MeshRenderer>();
         Player.Execute("press Diffuse");
         Pick("tex.png");
