@@ -139,11 +139,12 @@ public class LongWallBehaviour2 : MonoBehaviour
 
 
 
-            lc.LastPushAmount = ext;
+            // LastPushAmount has the deadband taken off, as Update's readings have.
+            lc.LastPushAmount = ext - Deadband;
+            if (lc.LastPushAmount < 0) { lc.LastPushAmount = 0; }
             lc.Body.transform.localPosition = lc.BasePosition + lc.Body.transform.parent.InverseTransformVector(adj);
             lc.LastPosition = lc.T.position;
-            // Unlike vl above, this keeps the raw reading without the deadband taken off, and
-            // LastPushAmount does the same.
+            // Unlike vl above, this keeps the raw reading without the deadband taken off.
             lc.RelayBar = ext;
             lc.MovedLast = int.MaxValue;
 
@@ -491,9 +492,9 @@ public class LongWallBehaviour2 : MonoBehaviour
 
 
                             float currentDist = lc.SettledPosition.GetDistanceToPoint(Components[toDo].T.position + forwardNew);
-                            // Refuses a pull-back that would carry the support in front of its
+                            // Refuses a pull-back that would carry the support behind its
                             // settled plane.
-                            if (currentDist > 0)
+                            if (currentDist < 0)
                             {
                                 continue;
                             }
@@ -570,7 +571,7 @@ public class LongWallBehaviour2 : MonoBehaviour
                 {
                     bool EffectV2 = false;
 
-                    for (int CdGl_JointNo = 1; CdGl_JointNo < (maxx - 1); CdGl_JointNo++)
+                    for (int CdGl_JointNo = 1; CdGl_JointNo < maxx; CdGl_JointNo++)
                     {
                         LongwallComponent comp = this.Components[CdGl_JointNo];
                         Vector3 forward = comp.T.forward;
@@ -626,9 +627,10 @@ public class LongWallBehaviour2 : MonoBehaviour
 
                                 tr.position += forwardNew;
 
-                                comp.RelayBar -= (forwardNew.magnitude / this.WorldMultiplier);
-                                if (comp.RelayBar < 0) { comp.RelayBar = 0; }
-                                if (comp.RelayBar > MaxStroke) { comp.RelayBar = MaxStroke; }
+                                LongwallComponent prev = this.Components[CdGl_JointNo - 1];
+                                prev.RelayBar -= (forwardNew.magnitude / this.WorldMultiplier);
+                                if (prev.RelayBar < 0) { prev.RelayBar = 0; }
+                                if (prev.RelayBar > MaxStroke) { prev.RelayBar = MaxStroke; }
 
                                 this.Components[CdGl_JointNo - 1].LastPosition = tr.position;
                                 EffectV2 = true;

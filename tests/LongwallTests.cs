@@ -59,6 +59,17 @@ public class LongwallTests : PlayerTest
             }
         }
         Assert.Equal(-19.5f, Z("A", 5), 3);
+
+        // The last support's advance draws its neighbour after it.
+        lw.SetExtension(4, 400);
+        Player.Frame();
+        Assert.True(Z("A", 5) - Z("A", 4) <= 0.0901f, "support 4 at " + Z("A", 4));
+
+        // With the alternate method, an advance is pulled back to within reach of the neighbour.
+        lw.AlternateMethod = true;
+        lw.SetExtension(0, 400);
+        Player.Frame();
+        Assert.Equal(Z("A", 2) + 0.09f, Z("A", 1), 3);
     }
 
     [Fact]
@@ -148,6 +159,12 @@ public class LongwallTests : PlayerTest
         Assert.Equal(-20f, Z("A", 1), 3);
         Assert.Equal(-19.6f, BodyZ("A", 1), 3);
         Assert.Equal(-19f, Z("A", 3), 3);
+
+        // With a deadband, readings unchanged since a reset move nothing.
+        lw.Deadband = 50;
+        Support("A", 3).position += new Vector3(0, 0, 1);
+        Player.Frames(2);
+        Assert.Equal(-20f, Z("A", 1), 3);
     }
 
     [Fact]
