@@ -77,6 +77,7 @@ public class Collaboration : MonoBehaviour
 				{
 					Debug.Log(ex.Message + " " + ex.StackTrace);
 				}
+				Client.Close();
 			}
 			catch (Exception ex2)
 			{

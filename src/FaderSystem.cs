@@ -346,6 +346,7 @@ public class FaderSystem : MonoBehaviour
                 // Reactivating the whole object takes precedence, so the renderer flag is not
                 // recorded as set by this fader.
                 NewlyEnabled = false;
+                NewlyObject = true;
             }
 
             Collider Col2 = item.GetComponent<Collider>();
@@ -354,7 +355,8 @@ public class FaderSystem : MonoBehaviour
                 Col2.enabled = true;
             }
 
-            if (NewEntry)
+            // Only a part with a Renderer gets an entry, as FadeItem skips the others.
+            if (NewEntry && item.GetComponent<Renderer>() != null)
             {
                 // FadeItem creates the entry with target zero; Amount and Initial are then
                 // overwritten so the animation runs upward from invisible.
@@ -363,6 +365,11 @@ public class FaderSystem : MonoBehaviour
                 AllItems[item].Initial = 0f;
                 AllItems[item].RendererDisabled = NewlyEnabled;
                 AllItems[item].ObjectDisabled = NewlyObject;
+                // FadeItem turned the collider off again; an object coming back collides at once.
+                if (Col2 != null)
+                {
+                    Col2.enabled = true;
+                }
             }
         }
     }
@@ -453,6 +460,9 @@ public class FaderSystem : MonoBehaviour
             }
             catch 
             {
+                // An entry that fails here, such as a destroyed object, still goes to Update,
+                // which drops it, so the cancel can finish.
+                ActiveItems.Add(item.Key);
             }      
             
         }
@@ -511,6 +521,7 @@ public class FaderSystem : MonoBehaviour
             if (AllItems[G].Amount == 1)
             {
                 AllItems[G].Timestamp = Time.time;
+                AllItems[G].Initial = AllItems[G].Amount;
                 AllItems[G].Amount = Amount;
                 if (!ActiveItems.Contains(G))
                 {
@@ -551,6 +562,7 @@ public class FaderSystem : MonoBehaviour
 
 
                 AllItems[G].Timestamp = Time.time;
+                AllItems[G].Initial = AllItems[G].Amount;
                 AllItems[G].Amount = Amount;
                 if (!ActiveItems.Contains(G))
                 {

@@ -484,12 +484,12 @@ public class LevelUI : UITransition
                         if (Lev.Style == LevelDetail.LayerType.mesh)
                         {
                             ShaderHistory.Show(Lev.Obj, this, true, 800);
-                            // Colliders on a mesh layer are turned off when it arrives back in
+                            // Colliders on a mesh layer are turned on when it arrives back in
                             // place.
                             Collider[] Col = Lev.Obj.GetComponentsInChildren<Collider>();
                             foreach (Collider C in Col)
                             {
-                                C.enabled = false;
+                                C.enabled = true;
                             }
                         }
                     }

@@ -329,7 +329,10 @@ public class NewUIMode : MonoBehaviour {
         // Relationship details are closed whenever values are shown, so the two views are never
         // open together.
         if (S == "Values") {
-            VisibleItems.Clear();
+            // The rows, alarm rows among them, are built once and kept for every later visit.
+            if (!InitialisedValues) {
+                VisibleItems.Clear();
+            }
             RelationshipDetails RelDetails = DataCore.GetCore().GetComponent<RelationshipDetails>();
             RelDetails.Close(true);
             if (!InitialisedValues) {
@@ -524,9 +527,9 @@ public class NewUIMode : MonoBehaviour {
                                                 PropLinks PL = new PropLinks(Items[i], T, PName);
                                                 PL.Assign();
                                                 PropertiesToUpdate.Add(PL);
-                                                Identity ID = Point.GetComponent<Identity>();
-                                                if (ID != null) {
-                                                    ARDIServer.Prop P = Serv.GetPropertyFromName(Items[i].Name);
+                                                Identity ID = RT.Target.GetComponent<Identity>();
+                                                ARDIServer.Prop P = Serv.GetPropertyFromName(Items[i].Name);
+                                                if (ID != null && P != null) {
                                                     URLButton UB = TX.GetComponent<URLButton>();
                                                     UB.URL = "http://"+Serv.WebURL+"/measurement/"+ID.ARDIID+"/"+P.ID;
                                                 }
@@ -617,7 +620,9 @@ public class NewUIMode : MonoBehaviour {
             }
         }
         if (S == "Relationships") {
-            VisibleItems.Clear();
+            if (!InitialisedValues) {
+                VisibleItems.Clear();
+            }
             if (!InitialisedRels) {
                 float Y = 0;
 
@@ -673,7 +678,9 @@ public class NewUIMode : MonoBehaviour {
             VEMouseUI.Instance.CurrentMode = VEMouseUI.SpecialModes.none;
         }
         if (S == "Actions") {
-            VisibleItems.Clear();
+            if (!InitialisedValues) {
+                VisibleItems.Clear();
+            }
             RelationshipDetails RelDetails = DataCore.GetCore().GetComponent<RelationshipDetails>();
             RelDetails.Close(true);
             if (!InitialisedActions) {

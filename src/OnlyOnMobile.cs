@@ -14,8 +14,10 @@ public class OnlyOnMobile : MonoBehaviour
 
 	private void Start()
 	{
-		// Runs on every platform and removes this object and all descendants immediately after
-		// start.
-		DestroyAllChildren(base.gameObject);
+		// Away from mobile, removes this object and all descendants immediately after start.
+		if (!Application.isMobilePlatform)
+		{
+			DestroyAllChildren(base.gameObject);
+		}
 	}
 }

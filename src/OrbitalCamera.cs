@@ -142,8 +142,13 @@ public class OrbitalCamera : MonoBehaviour, IControlMethod
 		}
 		prevMouseX = Input.mousePosition.x;
 		prevMouseY = Input.mousePosition.y;
-		// Stored negated so a positive rotationY tilts the view upward; Sync uses the same sign.
+		// Stored negated so a positive rotationY tilts the view upward; Sync uses the same sign. An
+		// upward pitch reads as an angle near 360, so it is brought into -180..180.
 		rotationY = -base.transform.rotation.eulerAngles.x;
+		if (rotationY < -180f)
+		{
+			rotationY += 360f;
+		}
 		ControlSystem.RegisterControlMethod(this);
 		ControlSystem.ActiveControlMethod(this);
 		// Only direct children are searched, so a camera nested deeper is never found and Controls
@@ -199,8 +204,8 @@ public class OrbitalCamera : MonoBehaviour, IControlMethod
 		if (Moving)
 		{
 			// MovementSpeed is a duration in seconds; with Speed 2 the move is halfway (0.5) after
-			// 1 s. A Speed of 0 gives an infinite progress, which still ends the move.
-			float progress = (Time.time - MovementTiming) / MovementSpeed;
+			// 1 s. A Speed of 0 ends the move at once.
+			float progress = MovementSpeed == 0f ? 1f : (Time.time - MovementTiming) / MovementSpeed;
 			base.transform.position = Vector3.Lerp(OriginPoint, DestinationPoint, Mathf.SmoothStep(0f, 1f, progress));
 			if (progress >= 1f)
 			{
@@ -505,9 +510,11 @@ public class OrbitalCamera : MonoBehaviour, IControlMethod
 			return;
 		}
 		bool adjusting = true;
+		// The heading as it stands, since yaw is only set by orbit input.
+		yaw = base.transform.localEulerAngles.y;
 		// Raises the camera 0.5 degrees at a time until it is at least 2 units above the ground
-		// hit by a downward ray from height 500; this repeats within one frame and only ends once
-		// that clearance holds.
+		// hit by a downward ray from height 500; this repeats within one frame and ends once that
+		// clearance holds or a step no longer lifts the camera.
 		while (adjusting)
 		{
 			adjusting = false;
@@ -522,9 +529,10 @@ public class OrbitalCamera : MonoBehaviour, IControlMethod
 				}
 				if (hitInfo.point.y > transform.position.y - 2f)
 				{
+					float height = transform.position.y;
 					rotationY -= 0.5f;
 					base.transform.localEulerAngles = new Vector3(0f - rotationY, yaw, 0f);
-					adjusting = true;
+					adjusting = transform.position.y > height;
 				}
 			}
 		}

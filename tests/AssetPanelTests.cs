@@ -183,6 +183,13 @@ public class AssetPanelTests : PlayerTest, IDisposable
         trip.Value = "0";
         Player.Frame();
         Assert.DoesNotContain("Pump Trip", Rows(Panel().Values));
+
+        // The row still follows after another view and back.
+        Player.Execute("press Actions");
+        Player.Execute("press Values");
+        trip.Value = "1";
+        Player.Frame();
+        Assert.Equal("Pump Trip", Rows(Panel().Values)[1]);
     }
 
     [Fact]

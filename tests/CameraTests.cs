@@ -122,6 +122,14 @@ public class CameraTests : PlayerTest
         Assert.False(v.Rig.Moving);
         Assert.Equal(tank.transform.position, rig.position);
 
+        // Set from outside to look up from under the ground: a click with no drag yet raises the
+        // camera and keeps the heading.
+        rig.rotation = Quaternion.Euler(-30, 90, 0);
+        v.Rig.Sync();
+        Drag(0, 640, 100, 640, 100);
+        Assert.Equal(90f, rig.localEulerAngles.y, 3);
+        Assert.InRange(v.Camera.transform.position.y, 2f, 2.5f);
+
         // A rotation set from outside is taken up by Sync, so the next drag goes on from it.
         rig.rotation = Quaternion.Euler(35, 0, 0);
         v.Rig.Sync();
@@ -134,6 +142,11 @@ public class CameraTests : PlayerTest
         Assert.True(v.Rig.FlightMode);
         Assert.Equal(Vector3.zero, v.Camera.transform.localPosition);
         Near(eye, rig.position);
+
+        // Flying low, turning the rig cannot lift a camera at its pivot: the look around still ends.
+        rig.position = new Vector3(rig.position.x, 1, rig.position.z);
+        Drag(0, 640, 100, 650, 100);
+        Assert.Equal(1f, rig.position.y, 3);
     }
 
     [Fact]

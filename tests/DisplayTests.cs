@@ -128,6 +128,7 @@ public class DisplayTests : PlayerTest
         Player.Wait(1.1f);
         Assert.Equal(new[] { 0.1f, 4f, 8f }, new[] { ground.localPosition.y, level1.localPosition.y, roof.localPosition.y });
         Assert.Equal(1f, roof.GetComponent<Renderer>().material.color.a);
+        Assert.True(roof.GetComponent<Collider>().enabled);
 
         // "All Levels" sends them all out; a closed panel leaves the layers moving.
         Player.Execute("press All Levels");
@@ -174,6 +175,23 @@ public class DisplayTests : PlayerTest
         Assert.False(Faded("Pump 1") || Faded("Ground") || Faded("Roof"));
         Assert.False(f.Cancelling);
         Assert.Empty(f.Exceptions);
+
+        // Fading again starts from the alpha reached.
+        f.FadeItem(pump, 0.1f);
+        Player.Wait(1.1f);
+        f.FadeItem(pump, 0.5f);
+        Player.Wait(0.3f);
+        Assert.InRange(pump.GetComponent<Renderer>().material.color.a, 0.1f, 0.5f);
+
+        // Hidden objects never faded come back and collide, parts without a renderer too.
+        GameObject tank = Find("Tank 1"), bracket = Scenes.Obj("Bracket", Find("Pump 1 Motor").transform);
+        tank.GetComponent<Renderer>().enabled = false;
+        bracket.SetActive(false);
+        f.UnFadeItem(tank);
+        f.UnFadeItem(pump);
+        Player.Wait(1.1f);
+        Assert.True(tank.GetComponent<Renderer>().enabled && tank.GetComponent<Collider>().enabled);
+        Assert.True(bracket.activeSelf);
     }
 
     [Fact]

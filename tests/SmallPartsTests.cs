@@ -62,6 +62,20 @@ public class SmallPartsTests : PlayerTest
         Player.Frame();
         Assert.True(mobile == null);
         Assert.True(stick == null);
+
+        // On a mobile device it stays.
+        Player.Quit();
+        Application.isMobilePlatform = true;
+        try
+        {
+            Scenes.BuildViewer();
+            Player.Frame();
+            Assert.NotNull(GameObject.Find("MobileControls"));
+        }
+        finally
+        {
+            Application.isMobilePlatform = false;
+        }
     }
 
     [Fact]

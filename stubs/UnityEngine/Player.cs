@@ -613,5 +613,8 @@ namespace UnityEngine
     public static class Application
     {
         public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
+
+        /// <summary>The player runs on a desktop; a test may set this to play a mobile device.</summary>
+        public static bool isMobilePlatform;
     }
 }
