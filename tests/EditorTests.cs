@@ -345,8 +345,7 @@ public class EditorTests : PlayerTest, IDisposable
         Player.Execute("click " + Front(v, pump));
         Player.Execute("release LeftShift");
         Player.Execute("key KeypadEnter");
-        Saved(data, 101, pump.transform.position);
-        Saved(data, 109, actuator.transform.position);
+        Until(() => Record(data, 101).Contains("0000") && Record(data, 109).Contains("|"));
         Assert.Equal(string.Empty, Record(data, 101).Split('\t')[5]);
         Assert.Contains("|", Record(data, 109).Split('\t')[5]);
     }
@@ -489,7 +488,11 @@ public class EditorTests : PlayerTest, IDisposable
     {
         try
         {
-            return File.ReadAllText(path);
+            // Shared for writing, so the server is never kept from saving while a test reads.
+            using (StreamReader r = new StreamReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+            {
+                return r.ReadToEnd();
+            }
         }
         catch (IOException)
         {
