@@ -49,6 +49,7 @@ public class ModelPreviewTD : MonoBehaviour {
 	}
 
 	public void ChangeColor () {
+		if(G==null) return;
 		foreach(Renderer r in G.GetComponentsInChildren<Renderer>())
 			r.material.SetColor("_Paint",CP.CurrentColor);
 	}
@@ -349,7 +350,8 @@ public class ModelPreviewTD : MonoBehaviour {
 			ResetShot=true;
 		}
 
-		if(Input.GetKeyDown(KeyCode.P))
+		// With no model there is no file to put the shot beside.
+		if(Input.GetKeyDown(KeyCode.P) && G!=null)
 		{
 			CP.gameObject.SetActive(false);
 			UserInterface.SetActive(false);

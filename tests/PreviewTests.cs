@@ -182,7 +182,16 @@ public class PreviewTests : PlayerTest, IDisposable
     public void ScreenshotGoesBesideTheModelWithTheUIHidden()
     {
         InTemp("wedge.obj");
-        ModelPreviewTD p = Open(this, "wedge.obj");
+        // With no model loaded nothing is captured and the interface stays.
+        ModelPreviewTD p = Scenes.BuildPreview();
+        Player.Frame();
+        Player.Execute("gui Cancel");
+        Player.Execute("key P");
+        Player.Frame();
+        Assert.True(p.UserInterface.activeSelf);
+
+        Player.Execute("press Load Model");
+        Pick("wedge.obj");
         Player.Execute("key P");
         Assert.False(p.UserInterface.activeSelf);
         Assert.False(p.CP.gameObject.activeSelf);
