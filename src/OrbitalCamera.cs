@@ -33,9 +33,9 @@ public class OrbitalCamera : MonoBehaviour, IControlMethod
 		Remote
 	}
 
-	public OrbitalCamera.OrbitMovement Movement;
+	public OrbitMovement Movement;
 
-	public OrbitalCamera.OrbitMode Mode = OrbitalCamera.OrbitMode.ClickAndDrag;
+	public OrbitMode Mode = OrbitMode.ClickAndDrag;
 
 	public float MouseSensitivityX = 2f;
 
@@ -144,7 +144,7 @@ public class OrbitalCamera : MonoBehaviour, IControlMethod
 		prevMouseY = Input.mousePosition.y;
 		// Stored negated so a positive rotationY tilts the view upward; Sync uses the same sign. An
 		// upward pitch reads as an angle near 360, so it is brought into -180..180.
-		rotationY = -base.transform.rotation.eulerAngles.x;
+		rotationY = -transform.rotation.eulerAngles.x;
 		if (rotationY < -180f)
 		{
 			rotationY += 360f;
@@ -153,9 +153,9 @@ public class OrbitalCamera : MonoBehaviour, IControlMethod
 		ControlSystem.ActiveControlMethod(this);
 		// Only direct children are searched, so a camera nested deeper is never found and Controls
 		// stays null.
-		for (int j = 0; j < base.gameObject.transform.childCount; j++)
+		for (int j = 0; j < transform.childCount; j++)
 		{
-			GameObject child = base.transform.GetChild(j).gameObject;
+			GameObject child = transform.GetChild(j).gameObject;
 			if (child.GetComponent<Camera>() != null)
 			{
 				Controls = child.GetComponent<Camera>();
@@ -179,10 +179,10 @@ public class OrbitalCamera : MonoBehaviour, IControlMethod
 	public void UpdatePosition()
 	{
 		FlightMode = true;
-		base.transform.parent = null;
+		transform.parent = null;
 		Vector3 position = Controls.transform.position;
 		Controls.transform.localPosition = Vector3.zero;
-		base.transform.position = position;
+		transform.position = position;
 		PerspUI.UnlockCameraFromAsset();
 	}
 
@@ -206,7 +206,7 @@ public class OrbitalCamera : MonoBehaviour, IControlMethod
 			// MovementSpeed is a duration in seconds; with Speed 2 the move is halfway (0.5) after
 			// 1 s. A Speed of 0 ends the move at once.
 			float progress = MovementSpeed == 0f ? 1f : (Time.time - MovementTiming) / MovementSpeed;
-			base.transform.position = Vector3.Lerp(OriginPoint, DestinationPoint, Mathf.SmoothStep(0f, 1f, progress));
+			transform.position = Vector3.Lerp(OriginPoint, DestinationPoint, Mathf.SmoothStep(0f, 1f, progress));
 			if (progress >= 1f)
 			{
 				Moving = false;
@@ -258,15 +258,15 @@ public class OrbitalCamera : MonoBehaviour, IControlMethod
 		{
 			if (Movement == OrbitMovement.X)
 			{
-				base.transform.Translate(new Vector3(0f - Input.GetAxis("Mouse X") * MouseSensitivityX * zoomScale, 0f, 0f));
+				transform.Translate(new Vector3(-Input.GetAxis("Mouse X") * MouseSensitivityX * zoomScale, 0f, 0f));
 			}
 			if (Movement == OrbitMovement.Y)
 			{
-				base.transform.Translate(new Vector3(0f, 0f - Input.GetAxis("Mouse X") * MouseSensitivityX * zoomScale, 0f));
+				transform.Translate(new Vector3(0f, -Input.GetAxis("Mouse X") * MouseSensitivityX * zoomScale, 0f));
 			}
 			if (Movement == OrbitMovement.Z)
 			{
-				base.transform.Translate(new Vector3(0f, 0f, 0f - Input.GetAxis("Mouse X") * MouseSensitivityX * zoomScale));
+				transform.Translate(new Vector3(0f, 0f, -Input.GetAxis("Mouse X") * MouseSensitivityX * zoomScale));
 			}
 		}
 		if (!ControlSystem.ConsumedKeyboardInput() && Movement == OrbitMovement.Free && (Scenario.Instance == null || !Scenario.LockKeyboard))
@@ -287,10 +287,10 @@ public class OrbitalCamera : MonoBehaviour, IControlMethod
 			if ((!FlightMode || Controls.transform.localPosition != Vector3.zero) && movement.sqrMagnitude > 0f && AutoFlight)
 			{
 				FlightMode = true;
-				base.transform.parent = null;
+				transform.parent = null;
 				Vector3 position = Controls.transform.position;
 				Controls.transform.localPosition = Vector3.zero;
-				base.transform.position = position;
+				transform.position = position;
 				PerspUI.UnlockCameraFromAsset();
 			}
 			if (FlightMode && input.sqrMagnitude != 0f)
@@ -316,7 +316,7 @@ public class OrbitalCamera : MonoBehaviour, IControlMethod
 			{
 				speedMultiplier *= 0.1f;
 			}
-			base.transform.position += movement * Time.deltaTime * speedMultiplier;
+			transform.position += movement * Time.deltaTime * speedMultiplier;
 		}
 		float yaw = 0f;
 		if (Controller == ControlMethod.Controller)
@@ -439,7 +439,7 @@ public class OrbitalCamera : MonoBehaviour, IControlMethod
 				break;
 			case ControlMethod.Controller:
 				x = Input.GetAxis("Horizontal2");
-				y = 0f - Input.GetAxis("Vertical2");
+				y = -Input.GetAxis("Vertical2");
 				// Gamepad sticks always orbit without a click, whatever Mode is set to.
 				orbitMode = OrbitMode.AlwaysMoving;
 				break;
@@ -458,7 +458,7 @@ public class OrbitalCamera : MonoBehaviour, IControlMethod
 			}
 			if (InvertYAxis)
 			{
-				y = 0f - y;
+				y = -y;
 			}
 			// Reset every frame so the next remote delta only covers one frame.
 			prevMouseX = Input.mousePosition.x;
@@ -495,14 +495,14 @@ public class OrbitalCamera : MonoBehaviour, IControlMethod
 			}
 			if (!noInput)
 			{
-				yaw = base.transform.localEulerAngles.y + MouseX * MouseSensitivityX;
+				yaw = transform.localEulerAngles.y + MouseX * MouseSensitivityX;
 				rotationY += MouseY * MouseSensitivityY;
 				// Equal limits turn clamping off, allowing free pitch.
 				if (minimumY != maximumY)
 				{
 					rotationY = Mathf.Clamp(rotationY, minimumY, maximumY);
 				}
-				base.transform.localEulerAngles = new Vector3(0f - rotationY, yaw, 0f);
+				transform.localEulerAngles = new Vector3(-rotationY, yaw, 0f);
 			}
 		}
 		if (!ColliderAware)
@@ -511,28 +511,28 @@ public class OrbitalCamera : MonoBehaviour, IControlMethod
 		}
 		bool adjusting = true;
 		// The heading as it stands, since yaw is only set by orbit input.
-		yaw = base.transform.localEulerAngles.y;
+		yaw = transform.localEulerAngles.y;
 		// Raises the camera 0.5 degrees at a time until it is at least 2 units above the ground
 		// hit by a downward ray from height 500; this repeats within one frame and ends once that
 		// clearance holds or a step no longer lifts the camera.
 		while (adjusting)
 		{
 			adjusting = false;
-			Transform transform = Controls.transform;
-			Ray groundRay = new Ray(new Vector3(transform.position.x, 500f, transform.position.z), new Vector3(0f, -1f, 0f));
-			RaycastHit hitInfo = default(RaycastHit);
+			Transform cameraTransform = Controls.transform;
+			Ray groundRay = new Ray(new Vector3(cameraTransform.position.x, 500f, cameraTransform.position.z), new Vector3(0f, -1f, 0f));
+			RaycastHit hitInfo;
 			if (Physics.Raycast(groundRay, out hitInfo, 500f, Layer))
 			{
 				if (Indicator != null)
 				{
-					Indicator.transform.position = new Vector3(transform.position.x, 250f, transform.position.z);
+					Indicator.transform.position = new Vector3(cameraTransform.position.x, 250f, cameraTransform.position.z);
 				}
-				if (hitInfo.point.y > transform.position.y - 2f)
+				if (hitInfo.point.y > cameraTransform.position.y - 2f)
 				{
-					float height = transform.position.y;
+					float height = cameraTransform.position.y;
 					rotationY -= 0.5f;
-					base.transform.localEulerAngles = new Vector3(0f - rotationY, yaw, 0f);
-					adjusting = transform.position.y > height;
+					transform.localEulerAngles = new Vector3(-rotationY, yaw, 0f);
+					adjusting = cameraTransform.position.y > height;
 				}
 			}
 		}
@@ -540,12 +540,12 @@ public class OrbitalCamera : MonoBehaviour, IControlMethod
 
 	public void DisableController()
 	{
-		base.enabled = false;
+		enabled = false;
 	}
 
 	public void EnableController()
 	{
-		base.enabled = true;
+		enabled = true;
 	}
 
 	/// <summary>
@@ -554,7 +554,7 @@ public class OrbitalCamera : MonoBehaviour, IControlMethod
 	/// </summary>
 	public void Sync()
 	{
-		rotationY = -base.transform.rotation.eulerAngles.x;
+		rotationY = -transform.rotation.eulerAngles.x;
 		if (!(minimumY != maximumY) || (!(rotationY > maximumY) && !(rotationY < minimumY)))
 		{
 			return;
@@ -589,7 +589,7 @@ public class OrbitalCamera : MonoBehaviour, IControlMethod
 	{
 		Moving = true;
 		MovementTiming = Time.time;
-		OriginPoint = base.transform.position;
+		OriginPoint = transform.position;
 		DestinationPoint = G.transform.position;
 		MovementSpeed = Speed;
 	}
@@ -598,13 +598,13 @@ public class OrbitalCamera : MonoBehaviour, IControlMethod
 	{
 		Moving = true;
 		MovementTiming = Time.time;
-		OriginPoint = base.transform.position;
+		OriginPoint = transform.position;
 		DestinationPoint = Pos;
 		MovementSpeed = Speed;
 	}
 
 	public GameObject GetObject()
 	{
-		return base.gameObject;
+		return gameObject;
 	}
 }
