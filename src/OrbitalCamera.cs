@@ -131,8 +131,7 @@ public class OrbitalCamera : MonoBehaviour, IControlMethod
 		{
 			InvertYAxis = false;
 		}
-		string[] commandLineArgs = Environment.GetCommandLineArgs();
-		foreach (string arg in commandLineArgs)
+		foreach (string arg in Environment.GetCommandLineArgs())
 		{
 			if (arg.CompareTo("-hwcursor") == 0)
 			{
@@ -153,9 +152,9 @@ public class OrbitalCamera : MonoBehaviour, IControlMethod
 		ControlSystem.ActiveControlMethod(this);
 		// Only direct children are searched, so a camera nested deeper is never found and Controls
 		// stays null.
-		for (int j = 0; j < transform.childCount; j++)
+		for (int i = 0; i < transform.childCount; i++)
 		{
-			GameObject child = transform.GetChild(j).gameObject;
+			GameObject child = transform.GetChild(i).gameObject;
 			if (child.GetComponent<Camera>() != null)
 			{
 				Controls = child.GetComponent<Camera>();
@@ -252,7 +251,7 @@ public class OrbitalCamera : MonoBehaviour, IControlMethod
 		float scroll = Input.GetAxis("Mouse ScrollWheel");
 		if (scroll != 0f && !Scenario.LockMouseWheel)
 		{
-			Controls.transform.Translate(new Vector3(0f, 0f, 1f) * scroll * WheelSensitivity * zoomScale);
+			Controls.transform.Translate(Vector3.forward * scroll * WheelSensitivity * zoomScale);
 		}
 		if (Input.GetMouseButton(2) && Movement != OrbitMovement.Fixed)
 		{
@@ -519,7 +518,7 @@ public class OrbitalCamera : MonoBehaviour, IControlMethod
 		{
 			adjusting = false;
 			Transform cameraTransform = Controls.transform;
-			Ray groundRay = new Ray(new Vector3(cameraTransform.position.x, 500f, cameraTransform.position.z), new Vector3(0f, -1f, 0f));
+			Ray groundRay = new Ray(new Vector3(cameraTransform.position.x, 500f, cameraTransform.position.z), Vector3.down);
 			RaycastHit hitInfo;
 			if (Physics.Raycast(groundRay, out hitInfo, 500f, Layer))
 			{
@@ -555,7 +554,7 @@ public class OrbitalCamera : MonoBehaviour, IControlMethod
 	public void Sync()
 	{
 		rotationY = -transform.rotation.eulerAngles.x;
-		if (!(minimumY != maximumY) || (!(rotationY > maximumY) && !(rotationY < minimumY)))
+		if (minimumY == maximumY || (rotationY <= maximumY && rotationY >= minimumY))
 		{
 			return;
 		}
