@@ -198,7 +198,7 @@ public class EditorMode : MonoBehaviour {
         // scale happens only if this runs in that same frame.
         if (Input.GetKeyDown(KeyCode.RightShift) || Input.GetKeyDown(KeyCode.LeftShift))
         {
-            SelectedAsset.transform.localScale = new Vector3(1f, 1f, 1f);
+            SelectedAsset.transform.localScale = Vector3.one;
         }
         else if ((CurrentScale.x <= CurrentScale.y) && (CurrentScale.x <= CurrentScale.z))
         {
@@ -1202,7 +1202,7 @@ public class EditorMode : MonoBehaviour {
                 {
                     Scaling *= 10;
                 }
-                Vector3 Movement = new Vector3(0, 0, 0);
+                Vector3 Movement = Vector3.zero;
                 if (Input.GetKey(KeyCode.Keypad8))
                 {
                     Movement.z += 1;

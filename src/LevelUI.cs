@@ -66,7 +66,7 @@ public class LevelUI : UITransition
     /// A fully hidden layer sits TotalTravel units along this direction from InitialPoint, 200
     /// units down by default.
     /// </summary>
-    public Vector3 MovementDir = new Vector3(0, -1, 0);
+    public Vector3 MovementDir = Vector3.down;
     List<LevelDetail> LevelDict = new List<LevelDetail>();
     public GameObject ScrollPanel;
     public GameObject MuteButton;

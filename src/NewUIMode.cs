@@ -372,7 +372,7 @@ public class NewUIMode : MonoBehaviour {
                             foreach (DigitalAlarmResponse DAR in DAlarms) {
                                 GameObject Entry = (GameObject)UnityEngine.Object.Instantiate(AlarmPoint);
                                 Entry.transform.SetParent(AlarmPoint.transform.parent,false);
-                                Entry.transform.Translate(new Vector3(0,0,0));
+                                Entry.transform.Translate(Vector3.zero);
                                 RectTransform RT = Entry.GetComponent<RectTransform>();
                                 RT.anchoredPosition = RT.anchoredPosition + new Vector2(0,AlarmHeight);
                                 Entry.SetActive(true);
@@ -447,7 +447,7 @@ public class NewUIMode : MonoBehaviour {
                                     if (!FirstDone) {
                                         Entry = (GameObject)UnityEngine.Object.Instantiate(Point);
                                         Entry.transform.SetParent(Point.transform.parent,false);
-                                        Entry.transform.Translate(new Vector3(0,0,0));
+                                        Entry.transform.Translate(Vector3.zero);
                                         RectTransform RT = Entry.GetComponent<RectTransform>();
                                         // Rows after the first are shifted down below the alarm
                                         // block. AlarmHeight is negative (minus 25 per alarm) and
@@ -636,7 +636,7 @@ public class NewUIMode : MonoBehaviour {
                     if (i != 0) {
                         Entry = (GameObject)UnityEngine.Object.Instantiate(Point);
                         Entry.transform.SetParent(Point.transform.parent,false);
-                        Entry.transform.Translate(new Vector3(0,0,0));
+                        Entry.transform.Translate(Vector3.zero);
                         RectTransform RT = Entry.GetComponent<RectTransform>();
                         RT.anchoredPosition = RT.anchoredPosition + new Vector2(0,-(25*i));
                     }
@@ -698,7 +698,7 @@ public class NewUIMode : MonoBehaviour {
                     if (Count != 0) {
                         Entry = (GameObject)UnityEngine.Object.Instantiate(Point);
                         Entry.transform.SetParent(Point.transform.parent,false);
-                        Entry.transform.Translate(new Vector3(0,0,0));
+                        Entry.transform.Translate(Vector3.zero);
                         RectTransform RT = Entry.GetComponent<RectTransform>();
                         RT.anchoredPosition = RT.anchoredPosition + new Vector2(0,-(25*Count));
                     }
@@ -717,7 +717,7 @@ public class NewUIMode : MonoBehaviour {
                     GameObject Entry = Point;
                     Entry = (GameObject)UnityEngine.Object.Instantiate(Point);
                     Entry.transform.SetParent(Point.transform.parent,false);
-                    Entry.transform.Translate(new Vector3(0,0,0));
+                    Entry.transform.Translate(Vector3.zero);
                     RectTransform RT = Entry.GetComponent<RectTransform>();
                     RT.anchoredPosition = RT.anchoredPosition + new Vector2(0,-(25*Count));
                     Count++;
@@ -753,7 +753,7 @@ public class NewUIMode : MonoBehaviour {
                     GameObject Entry = Point;
                     Entry = (GameObject)UnityEngine.Object.Instantiate(Point);
                     Entry.transform.SetParent(Point.transform.parent,false);
-                    Entry.transform.Translate(new Vector3(0,0,0));
+                    Entry.transform.Translate(Vector3.zero);
                     RectTransform RT = Entry.GetComponent<RectTransform>();
                     RT.anchoredPosition = RT.anchoredPosition + new Vector2(0,-(25*Count));
                     Count++;
@@ -775,7 +775,7 @@ public class NewUIMode : MonoBehaviour {
                     GameObject Entry = Point;
                     Entry = (GameObject)UnityEngine.Object.Instantiate(Point);
                     Entry.transform.SetParent(Point.transform.parent,false);
-                    Entry.transform.Translate(new Vector3(0,0,0));
+                    Entry.transform.Translate(Vector3.zero);
                     RectTransform RT = Entry.GetComponent<RectTransform>();
                     RT.anchoredPosition = RT.anchoredPosition + new Vector2(0,-(25*Count));
                     Count++;
@@ -794,7 +794,7 @@ public class NewUIMode : MonoBehaviour {
                     GameObject Entry = Point;
                     Entry = (GameObject)UnityEngine.Object.Instantiate(Point);
                     Entry.transform.SetParent(Point.transform.parent,false);
-                    Entry.transform.Translate(new Vector3(0,0,0));
+                    Entry.transform.Translate(Vector3.zero);
                     RectTransform RT = Entry.GetComponent<RectTransform>();
                     RT.anchoredPosition = RT.anchoredPosition + new Vector2(0,-(25*Count));
                     Count++;

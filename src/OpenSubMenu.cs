@@ -21,7 +21,7 @@ public class OpenSubMenu : MonoBehaviour
 
 		subMenuInstance.transform.localPosition = Vector3.zero;
 		subMenuInstance.transform.localRotation = Quaternion.identity;
-		subMenuInstance.transform.localScale = new Vector3(1f, 1f, 1f);
+		subMenuInstance.transform.localScale = Vector3.one;
 
 		subMenuInstance.SetActive(true);
 	}

@@ -42,9 +42,9 @@ public class UIScaling
 		scale *= ZoomLevel;
 		// Translate, scale, translate back: scales the GUI around (xbase, ybase) instead of the
 		// top-left corner.
-		GUI.matrix = Matrix4x4.TRS(new Vector3(xbase, ybase, 0f), Quaternion.identity, new Vector3(1f, 1f, 1f));
+		GUI.matrix = Matrix4x4.TRS(new Vector3(xbase, ybase, 0f), Quaternion.identity, Vector3.one);
 		GUI.matrix *= Matrix4x4.TRS(Vector3.zero, Quaternion.identity, new Vector3(scale, scale, 1f));
-		GUI.matrix *= Matrix4x4.TRS(new Vector3(0f - xbase, 0f - ybase, 0f), Quaternion.identity, new Vector3(1f, 1f, 1f));
+		GUI.matrix *= Matrix4x4.TRS(new Vector3(-xbase, -ybase, 0f), Quaternion.identity, Vector3.one);
 		scaleDetails.Scaling = scale;
 		scaleDetails.ScreenWidth = Screen.width / scale;
 		scaleDetails.ScreenHeight = Screen.height / scale;
