@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using UnityEngine;
 
 public class Collaboration : MonoBehaviour
@@ -10,13 +11,13 @@ public class Collaboration : MonoBehaviour
 
 	private TcpClient Client;
 
-	private System.Threading.Thread MonitorThread;
+	private Thread MonitorThread;
 
 	private void Start()
 	{
 		// Networking runs on a separate thread, so only thread-safe calls such as Debug.Log may be
 		// made from it.
-		MonitorThread = new System.Threading.Thread(ClientThread);
+		MonitorThread = new Thread(ClientThread);
 		MonitorThread.Start();
 	}
 
@@ -79,10 +80,10 @@ public class Collaboration : MonoBehaviour
 				}
 				Client.Close();
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				Debug.Log("Failed. Delaying and trying again. - " + ex2.Message);
-				System.Threading.Thread.Sleep(10000);
+				Debug.Log("Failed. Delaying and trying again. - " + ex.Message);
+				Thread.Sleep(10000);
 			}
 		}
 	}

@@ -24,11 +24,8 @@ public class InterScene : MonoBehaviour
 	{
 		if (Core == null)
 		{
-			GameObject obj = new GameObject();
-			obj.name = "InterScene";
-			Core = obj.AddComponent<InterScene>();
+			Core = new GameObject("InterScene").AddComponent<InterScene>();
 			Object.DontDestroyOnLoad(Core);
-			return Core;
 		}
 		return Core;
 	}

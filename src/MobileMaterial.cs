@@ -26,8 +26,7 @@ public class MobileMaterial : MonoBehaviour
 			for (int i = 0; i < materials.Length; i++)
 			{
 				string materialName = materials[i].name.Replace(" (Instance)", string.Empty);
-				SwapMat[] swap = Swap;
-				foreach (SwapMat swapMat in swap)
+				foreach (SwapMat swapMat in Swap)
 				{
 					if (materialName == swapMat.Desktop.name)
 					{
@@ -37,9 +36,9 @@ public class MobileMaterial : MonoBehaviour
 			}
 			GO.GetComponent<Renderer>().materials = materials;
 		}
-		for (int k = 0; k < GO.transform.childCount; k++)
+		for (int i = 0; i < GO.transform.childCount; i++)
 		{
-			GameObject child = GO.transform.GetChild(k).gameObject;
+			GameObject child = GO.transform.GetChild(i).gameObject;
 			SwapMaterials(child);
 		}
 	}
