@@ -174,12 +174,12 @@ public class LevelUI : UITransition
 
         if (LevelName == "*")
         {
-            bool flag = false;
+            bool anyShown = false;
             for (int i = 0; i < this.LevelDict.Count; i++)
             {
-                if ((this.LevelDict[i].State == LevelDetail.StateName.movingin)||(this.LevelDict[i].State==LevelDetail.StateName.inpos)){ flag = true; break; }
+                if ((this.LevelDict[i].State == LevelDetail.StateName.movingin)||(this.LevelDict[i].State==LevelDetail.StateName.inpos)){ anyShown = true; break; }
             }
-            if (flag == true)
+            if (anyShown)
             {
                 DockAll();
             }
