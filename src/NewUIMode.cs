@@ -370,7 +370,7 @@ public class NewUIMode : MonoBehaviour {
                         DigitalAlarmResponse[] DAlarms = Ident.gameObject.GetComponents<DigitalAlarmResponse>();
                             int AlarmHeight = 0;
                             foreach (DigitalAlarmResponse DAR in DAlarms) {
-                                GameObject Entry = (GameObject)UnityEngine.Object.Instantiate(AlarmPoint);
+                                GameObject Entry = UnityEngine.Object.Instantiate(AlarmPoint);
                                 Entry.transform.SetParent(AlarmPoint.transform.parent,false);
                                 Entry.transform.Translate(Vector3.zero);
                                 RectTransform RT = Entry.GetComponent<RectTransform>();
@@ -445,7 +445,7 @@ public class NewUIMode : MonoBehaviour {
                                     // for every later one. FirstDone is false here once an
                                     // "OpenChildren" entry has taken the template.
                                     if (!FirstDone) {
-                                        Entry = (GameObject)UnityEngine.Object.Instantiate(Point);
+                                        Entry = UnityEngine.Object.Instantiate(Point);
                                         Entry.transform.SetParent(Point.transform.parent,false);
                                         Entry.transform.Translate(Vector3.zero);
                                         RectTransform RT = Entry.GetComponent<RectTransform>();
@@ -503,7 +503,7 @@ public class NewUIMode : MonoBehaviour {
                                             if (!PropertyExists(Items[i])) {
                                                 GameObject Entry = Point;
                                                 if (AddCount != 0) {
-                                                    Entry = (GameObject)UnityEngine.Object.Instantiate(Point);
+                                                    Entry = UnityEngine.Object.Instantiate(Point);
                                                     Entry.transform.SetParent(Point.transform.parent,false);
                                                     RectTransform RT2 = Entry.GetComponent<RectTransform>();
                                                     RT2.anchoredPosition = RT2.anchoredPosition + new Vector2(0,-(25*AddCount));
@@ -557,7 +557,7 @@ public class NewUIMode : MonoBehaviour {
                                     // Count is the number of real rows added so far, and each row
                                     // sits 25 pixels lower.
                                     if (Count != 0) {
-                                        Entry = (GameObject)UnityEngine.Object.Instantiate(Point);
+                                        Entry = UnityEngine.Object.Instantiate(Point);
                                         Entry.transform.SetParent(Point.transform.parent,false);
                                         RectTransform RT = Entry.GetComponent<RectTransform>();
                                         RT.anchoredPosition = RT.anchoredPosition + new Vector2(0,-(25*Count));
@@ -634,7 +634,7 @@ public class NewUIMode : MonoBehaviour {
                 for (int i = 0; i < Funcs.Count; i ++) {
                     GameObject Entry = Point;
                     if (i != 0) {
-                        Entry = (GameObject)UnityEngine.Object.Instantiate(Point);
+                        Entry = UnityEngine.Object.Instantiate(Point);
                         Entry.transform.SetParent(Point.transform.parent,false);
                         Entry.transform.Translate(Vector3.zero);
                         RectTransform RT = Entry.GetComponent<RectTransform>();
@@ -696,7 +696,7 @@ public class NewUIMode : MonoBehaviour {
                 for (int i = 0; i < Interact.IList.Count; i ++) {
                     GameObject Entry = Point;
                     if (Count != 0) {
-                        Entry = (GameObject)UnityEngine.Object.Instantiate(Point);
+                        Entry = UnityEngine.Object.Instantiate(Point);
                         Entry.transform.SetParent(Point.transform.parent,false);
                         Entry.transform.Translate(Vector3.zero);
                         RectTransform RT = Entry.GetComponent<RectTransform>();
@@ -715,7 +715,7 @@ public class NewUIMode : MonoBehaviour {
                 Tagged FT = Ident.GetComponent<Tagged>();
                 if (FT != null) {
                     GameObject Entry = Point;
-                    Entry = (GameObject)UnityEngine.Object.Instantiate(Point);
+                    Entry = UnityEngine.Object.Instantiate(Point);
                     Entry.transform.SetParent(Point.transform.parent,false);
                     Entry.transform.Translate(Vector3.zero);
                     RectTransform RT = Entry.GetComponent<RectTransform>();
@@ -751,7 +751,7 @@ public class NewUIMode : MonoBehaviour {
                 }
                 if (HasUp || HasDown) {
                     GameObject Entry = Point;
-                    Entry = (GameObject)UnityEngine.Object.Instantiate(Point);
+                    Entry = UnityEngine.Object.Instantiate(Point);
                     Entry.transform.SetParent(Point.transform.parent,false);
                     Entry.transform.Translate(Vector3.zero);
                     RectTransform RT = Entry.GetComponent<RectTransform>();
@@ -773,7 +773,7 @@ public class NewUIMode : MonoBehaviour {
 
                 if (HasUp) {
                     GameObject Entry = Point;
-                    Entry = (GameObject)UnityEngine.Object.Instantiate(Point);
+                    Entry = UnityEngine.Object.Instantiate(Point);
                     Entry.transform.SetParent(Point.transform.parent,false);
                     Entry.transform.Translate(Vector3.zero);
                     RectTransform RT = Entry.GetComponent<RectTransform>();
@@ -792,7 +792,7 @@ public class NewUIMode : MonoBehaviour {
                 }
                 if (HasDown) {
                     GameObject Entry = Point;
-                    Entry = (GameObject)UnityEngine.Object.Instantiate(Point);
+                    Entry = UnityEngine.Object.Instantiate(Point);
                     Entry.transform.SetParent(Point.transform.parent,false);
                     Entry.transform.Translate(Vector3.zero);
                     RectTransform RT = Entry.GetComponent<RectTransform>();

@@ -28,7 +28,7 @@ public class PerspectiveUI : MonoBehaviour
     {
         foreach (CameraDetails Detail in Cameras)
         {
-            GameObject B = (GameObject)Instantiate(ButtonTemplate);
+            GameObject B = Instantiate(ButtonTemplate);
             B.transform.SetParent(ButtonTemplate.transform.parent, false);
             B.name = Detail.Name;
             B.SetActive(true);

@@ -79,7 +79,7 @@ public class VEMouseUI : MonoBehaviour
         }
         Deselect();
         Selection = G;
-        GameObject P = (GameObject)Object.Instantiate(PanelTemplate);
+        GameObject P = Object.Instantiate(PanelTemplate);
         P.transform.SetParent(PanelTemplate.transform.parent, false);
         P.SetActive(true);
         Panel = P.GetComponent<NewUIMode>();
