@@ -267,7 +267,6 @@ public class LongWallBehaviour2 : MonoBehaviour
 
         float thu = 0f;
         float diff = 0f;
-        bool nEff = false;
 
         // Only the middle support is used to spot outside movement. Any change to it that this
         // script did not make forces a full reset.
@@ -297,7 +296,6 @@ public class LongWallBehaviour2 : MonoBehaviour
         }
 
 
-        int CdTrck_CorrectionItems = 0;
         bool RecalcCorrections = false;
 
         for (int CdGl_JointNo = 0; CdGl_JointNo < jointsCount; CdGl_JointNo++)
@@ -561,13 +559,13 @@ public class LongWallBehaviour2 : MonoBehaviour
 
 
 
-                int CdGl_NoJoints = 0;
+                int CdGl_Passes = 0;
 
                 float distance = 0f;
                 float dot;
 
                 Vector3 forwardNew = Vector3.zero;
-                while (CdGl_NoJoints < MinSnakeLength + 1)
+                while (CdGl_Passes < MinSnakeLength + 1)
                 {
                     bool EffectV2 = false;
 
@@ -639,7 +637,7 @@ public class LongWallBehaviour2 : MonoBehaviour
                             }
                         }
                     }
-                    CdGl_NoJoints++;
+                    CdGl_Passes++;
 
                     if (!EffectV2)
                     {

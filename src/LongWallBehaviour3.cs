@@ -259,7 +259,6 @@ public class LongWallBehaviour3 : MonoBehaviour
 
         float thu = 0f;
         float diff = 0f;
-        bool nEff = false;
 
         int wRst = jointsCount / 2;
         try
@@ -285,7 +284,6 @@ public class LongWallBehaviour3 : MonoBehaviour
         }
 
 
-        int CdTrck_CorrectionItems = 0;
         bool RecalcCorrections = false;
 
         for (int CdGl_JointNo = 0; CdGl_JointNo < jointsCount; CdGl_JointNo++)
@@ -385,10 +383,6 @@ public class LongWallBehaviour3 : MonoBehaviour
             Vector3 perp = Vector3.zero;
             float angle = 0;
             float angle2 = 0;
-
-            float angle3 = 0;
-
-            float angle4 = 0;
             bool ignore = false;
             while (toProc.Count > 0)
             {
