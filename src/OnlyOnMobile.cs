@@ -17,7 +17,7 @@ public class OnlyOnMobile : MonoBehaviour
 		// Away from mobile, removes this object and all descendants immediately after start.
 		if (!Application.isMobilePlatform)
 		{
-			DestroyAllChildren(base.gameObject);
+			DestroyAllChildren(gameObject);
 		}
 	}
 }
